@@ -40,10 +40,10 @@ namespace Fenlefen.Matlab.Tests
 		public void Command()
 		{
 			// String for a displaying "ans = 0"
-			string ansZero = "" + "\n" + "ans =" + "\n" + "" + "\n" + "     0" + "\n" + "" + "\n";
+			string ansZero = "ans = 0" + "\n";
 
 			// String for a displaying "ans = 1"
-			string ansOne = "" + "\n" + "ans =" + "\n" + "" + "\n" + "     1" + "\n" + "" + "\n";
+			string ansOne = "ans = 1" + "\n";
 
 			// Test default settings.
 			Assert.AreEqual(1024, e.BufferSize);

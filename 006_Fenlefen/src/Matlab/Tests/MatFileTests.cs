@@ -25,7 +25,7 @@ namespace Fenlefen.Matlab.Tests
 				File.Delete(ffn);
 			
 			// Create a file and add a matrix.
-			mf = new MatFile(ffn, MatFile.OpenMode.CreateOrDelete);
+			mf = new MatFile(ffn, MatFile.OpenMode.Write);
 			Assert.IsTrue(File.Exists(ffn), "Could not make MAT file.");
 			mf.PutVariable("m", m);
 			mf.PutVariable("n", Matrix.FromScalar(1));
@@ -58,6 +58,28 @@ namespace Fenlefen.Matlab.Tests
 			mf.Close();
 			m.Dispose();
 			File.Delete(ffn);
+		}
+
+		/// <summary>
+		/// A file written in Write mode, as the Studio's export does, loads in the engine with the
+		/// same shape and values in the same places.
+		/// </summary>
+		[Test]
+		public void WrittenFileLoadsInEngine()
+		{
+			Matrix m = Matrix.FromMultiArray(new double[2, 3]{{0, 1, 2}, {3, 4, 5}});
+			mf = new MatFile("export.mat", MatFile.OpenMode.Write);
+			mf.PutVariable("img", m);
+			mf.Close();
+			m.Dispose();
+
+			Engine e = new Engine();
+			e.Evaluate("load export.mat; r = [size(img) img(2, 1) img(1, 3)];");
+			Matrix r = e.GetMatrix("r");
+			e.Close();
+			File.Delete("export.mat");
+
+			Assert.AreEqual(new double[]{2, 3, 3, 2}, r.ToArray());
 		}
 	}
 }
