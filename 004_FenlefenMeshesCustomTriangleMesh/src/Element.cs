@@ -370,6 +370,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
     [Flags]
     public enum Outcode : byte
     {
+        Inside = 0x00,
         Top = 0x01,
         Bottom = 0x02,
         Left = 0x04,
