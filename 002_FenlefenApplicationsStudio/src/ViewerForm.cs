@@ -466,9 +466,9 @@ public partial class ViewerForm : Form
         renderer.Dispose();
 
         if (shadowsToolStripMenuItem.Checked)
-            renderer = new ShadowVolumeRenderer(scene);
+            renderer = new Renderers.ShadowVolumeRenderer(scene);
         else if (toonRendererToolStripMenuItem.Checked)
-            renderer = new ToonRenderer(scene);
+            renderer = new Renderers.ToonRenderer(scene);
         else
             renderer = new Renderer(scene);
 

@@ -399,7 +399,7 @@ namespace Fenlefen.Applications.Studio.Styles
                         Ray viewRay = rayCaster.CameraToImagePlaneRay(strokeSeeds[i].Position.X, strokeSeeds[i].Position.Y, cameraRotationMatrix);
 
                         float viewRayIntersectionDistance = 0;
-                        Element viewRayIntersection = rayCaster.FirstIntersection(viewRay, ref viewRayIntersectionDistance);
+                        Element viewRayIntersection = rayCaster.FirstIntersection(viewRay, out viewRayIntersectionDistance);
 
                         // An id of -1 marks background. The seed is dropped when the pixel shows a
                         // different element, or shows background while the ray still hits
@@ -1008,7 +1008,7 @@ namespace Fenlefen.Applications.Studio.Styles
             {
                 Ray viewRay = rayCaster.CameraToImagePlaneRay(seed.Position.X, seed.Position.Y, cameraRotationMatrix);
 
-                seed.Element = rayCaster.FirstIntersection(viewRay, ref intersectionDistance);
+                seed.Element = rayCaster.FirstIntersection(viewRay, out intersectionDistance);
                 seed.WorldPosition = viewRay.GetPointOnRay(intersectionDistance);
 
                 if (seed.Element != null)

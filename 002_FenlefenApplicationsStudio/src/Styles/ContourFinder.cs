@@ -578,7 +578,7 @@ namespace Fenlefen.Applications.Studio.Styles
                         float length = direction.GetLength();
                         Vector3F norm = new Vector3F(direction.X / length, direction.Y / length, direction.Z / length);
 
-                        rayCaster.FirstIntersection(new Ray(scene.Camera.Position, norm), ref t);
+                        rayCaster.FirstIntersection(new Ray(scene.Camera.Position, norm), out t);
                         // Visible when the first hit is no closer than the contour point, within
                         // the tolerance.
                         if (t + tolerance >= direction.GetLength())
@@ -605,7 +605,7 @@ namespace Fenlefen.Applications.Studio.Styles
                             float length = direction.GetLength();
                             Vector3F norm = new Vector3F(direction.X / length, direction.Y / length, 
                                 direction.Z / length);
-                            rayCaster.FirstIntersection(new Ray(scene.Camera.Position, norm), ref t);
+                            rayCaster.FirstIntersection(new Ray(scene.Camera.Position, norm), out t);
                             if (t + tolerance >= length)
                             {
                                 ++visible;

@@ -66,12 +66,12 @@ namespace Fenlefen.Applications.Studio.Styles
                 {
                     for (int x = 0; x < width; x++)
                     {
-                        Colors.ColorHsb hsb = refImg.GetColorRgb(x, y).ToColorHsb();
+                        ColorHsb hsb = refImg.GetColorRgb(x, y).ToColorHsb();
                         // With brightness and saturation forced to full, only the hue of each
                         // pixel shows.
                         hsb.Brightness = 1;
                         hsb.Saturation = 1;
-                        Colors.ColorRgb rgb = hsb.ToColorRgb();
+                        ColorRgb rgb = hsb.ToColorRgb();
                         color[y, x, 0] = rgb.RedAsByte;
                         color[y, x, 1] = rgb.GreenAsByte;
                         color[y, x, 2] = rgb.BlueAsByte;
@@ -92,7 +92,7 @@ namespace Fenlefen.Applications.Studio.Styles
                 {
                     for (int x = 0; x < width; x++)
                     {
-                        Colors.ColorHsb hsb = refImg.GetColorRgb(x, y).ToColorHsb();
+                        ColorHsb hsb = refImg.GetColorRgb(x, y).ToColorHsb();
                         // Saturation is in 0 to 1 and is scaled to a 0 to 255 gray; the cast
                         // truncates, so 0.5 gives 127.
                         luminance[y, x] = (byte)( hsb.Saturation * 255 );
@@ -113,7 +113,7 @@ namespace Fenlefen.Applications.Studio.Styles
                 {
                     for (int x = 0; x < width; x++)
                     {
-                        Colors.ColorHsb hsb = refImg.GetColorRgb(x, y).ToColorHsb();
+                        ColorHsb hsb = refImg.GetColorRgb(x, y).ToColorHsb();
                         luminance[y, x] = (byte)( hsb.Brightness * 255 );
                     }
                 }

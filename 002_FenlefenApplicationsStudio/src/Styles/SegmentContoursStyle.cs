@@ -10,7 +10,6 @@ using Fenlefen.Utilities.Colors;
 using Tao.OpenGl;
 using Fenlefen.OpenGL;
 using Fenlefen.Meshes.Generic;
-using Fenlefen.Meshes.Custom.TriangleMeshes.Contouring;
 using Fenlefen.Meshes.Custom.TriangleMeshes.Scenes;
 using Fenlefen.Matlab;
 using Sharp3D.Math.Core;
@@ -126,7 +125,7 @@ namespace Fenlefen.Applications.Studio.Styles
                 // unreliable. For arclength 20 the tests run at 8, 12 and 16.
                 for (float arclengthTest = 0 + 2*B; arclengthTest <= arclength - B; arclengthTest += B)
                 {
-                    Vector2F testPoint = contour.PolyLine.GetPointAtArclength(arclengthTest, ref currIndex);
+                    Vector2F testPoint = contour.PolyLine.GetPointAtArclength(arclengthTest, out currIndex);
                     bool testIsOnBoundary = IsNearSegmentBoundary(testPoint);
                     
                     if (testIsOnBoundary != currIsOnBoundary)
@@ -136,7 +135,7 @@ namespace Fenlefen.Applications.Studio.Styles
                         // The fork is placed halfway back to the previous test, B/2 before the
                         // point where the change was seen. Both pieces share this point so the
                         // strips meet without a gap.
-                        Vector2F forkPoint = contour.PolyLine.GetPointAtArclength(arclengthTest - B/2, ref currIndex);
+                        Vector2F forkPoint = contour.PolyLine.GetPointAtArclength(arclengthTest - B/2, out currIndex);
 
                         lastInclusiveIndex = currIndex;
                         if (firstInclusiveIndex == -1)
