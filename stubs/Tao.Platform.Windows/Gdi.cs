@@ -103,12 +103,14 @@ namespace Tao.Platform.Windows
 			attributes.AddRange(sizes);
 			attributes.Add(Glx.None);
 
+			// Like Windows, a depth buffer of the asked size comes first: Mesa's glXChooseVisual
+			// gives 32 bits for 24, which makes a glPolygonOffset unit 256 times smaller.
 			IntPtr chosen = Glx.glXChooseVisual(display, screen, attributes.ToArray());
 			if (chosen != IntPtr.Zero)
 			{
 				Glx.XVisualInfo info = (Glx.XVisualInfo) Marshal.PtrToStructure(chosen, typeof(Glx.XVisualInfo));
 				Glx.XFree(chosen);
-				if (info.depth == window.depth)
+				if (info.depth == window.depth && DepthSize(display, info) == pixelFormat.cDepthBits)
 					return (int) info.visualid;
 			}
 
@@ -117,9 +119,11 @@ namespace Tao.Platform.Windows
 			Glx.XVisualInfo template = new Glx.XVisualInfo();
 			template.screen = screen;
 			template.depth = window.depth;
-			foreach (Glx.XVisualInfo info in Glx.GetVisualInfos(Glx.VisualScreenMask | Glx.VisualDepthMask, template))
-				if (Fits(display, info, rgba, doubleBuffer, sizes))
-					return (int) info.visualid;
+			Glx.XVisualInfo[] infos = Glx.GetVisualInfos(Glx.VisualScreenMask | Glx.VisualDepthMask, template);
+			foreach (bool exact in new bool[] { true, false })
+				foreach (Glx.XVisualInfo info in infos)
+					if (Fits(display, info, rgba, doubleBuffer, sizes) && (!exact || DepthSize(display, info) == pixelFormat.cDepthBits))
+						return (int) info.visualid;
 			return 0;
 		}
 
@@ -153,6 +157,13 @@ namespace Tao.Platform.Windows
 		{
 			int format;
 			return pixelFormats.TryGetValue(deviceContext, out format) ? format : 0;
+		}
+
+		private static int DepthSize(IntPtr display, Glx.XVisualInfo info)
+		{
+			int value;
+			Glx.glXGetConfig(display, ref info, Glx.GLX_DEPTH_SIZE, out value);
+			return value;
 		}
 
 		private static bool Fits(IntPtr display, Glx.XVisualInfo info, bool rgba, bool doubleBuffer, int[] sizes)
