@@ -465,8 +465,18 @@ public partial class ViewerForm : Form
     void SetUpNewRenderer() {
         renderer.Dispose();
 
-        if (shadowsToolStripMenuItem.Checked)
-            renderer = new Renderers.ShadowVolumeRenderer(scene);
+        if (shadowsToolStripMenuItem.Checked) {
+            try {
+                renderer = new Renderers.ShadowVolumeRenderer(scene);
+                }
+            catch (NullReferenceException e) {
+                // An open mesh: say so and draw with the default renderer.
+                toolStripStatusLabel.Text = e.Message;
+                shadowsToolStripMenuItem.Checked = false;
+                defaultToolStripMenuItem.Checked = true;
+                renderer = new Renderer(scene);
+                }
+            }
         else if (toonRendererToolStripMenuItem.Checked)
             renderer = new Renderers.ToonRenderer(scene);
         else
@@ -591,6 +601,14 @@ public partial class ViewerForm : Form
             openGLControl.TranslateScale = .025f;
             toolStripStatusLabel.Text = "Fast navigation disabled";
             }
+        }
+
+    //
+    // Mono treats a plain key as a menu mnemonic (f opens File), Windows only with Alt: the view's
+    // keys must reach the view.
+    //
+    protected override bool ProcessDialogChar(char charCode) {
+        return (ModifierKeys & Keys.Alt) != 0 && base.ProcessDialogChar(charCode);
         }
 
     //
@@ -784,11 +802,21 @@ public partial class ViewerForm : Form
             // Need to flip y-axis
             int x = e.X, y = openGLControl.Height - 1 - e.Y;
 
+            // The reference images hold only what the style needs: read them for the click, then
+            // draw the view again into the buffer screenshots read.
+            renderer.RenderElementIDImage();
+            referenceImages.ReadElementIDs();
+            renderer.RenderNormalImage();
+            referenceImages.ReadNormals();
+            referenceImages.ReadPseudodepths();
+
             // Show buffer information
-            toolStripStatusLabel.Text = "(" + x + ", " + y + "): element " +
+            string text = "(" + x + ", " + y + "): element " +
                 referenceImages.GetElementID(x, y) + ", depth: " +
                 referenceImages.GetDepth(x, y) + ", normal: " +
                 referenceImages.GetNormal(x, y);
+            Draw(false);
+            toolStripStatusLabel.Text = text;
             }
         else
             toolStripStatusLabel.Text = "Camera position: " +
@@ -876,10 +904,9 @@ public partial class ViewerForm : Form
                     break;
                 }
 
-            // Only the base name is kept, without its folder, so frames are written relative to
-            // the current working directory.
-            recordFileName = Path.GetFileNameWithoutExtension(
-                dialog.FileName);
+            // The extension is cut off; the frame number goes before it.
+            recordFileName = Path.Combine(Path.GetDirectoryName(dialog.FileName),
+                Path.GetFileNameWithoutExtension(dialog.FileName));
             recordFileExtension = Path.GetExtension(dialog.FileName);
             recordFrames = true;
 

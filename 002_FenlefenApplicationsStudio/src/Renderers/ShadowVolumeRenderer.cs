@@ -43,7 +43,17 @@ namespace Fenlefen.Applications.Studio.Renderers
             // Shaders come first, though the display lists do not use them; both must exist before
             // any rendering call.
             InitializeShaders();
-            InitializeDisplayLists();
+            try
+            {
+                InitializeDisplayLists();
+            }
+            catch (NullReferenceException)
+            {
+                // Nobody else can dispose a renderer that failed here, and its finalizer would
+                // end the process.
+                Dispose();
+                throw;
+            }
         }
 
         /// <summary>
@@ -197,6 +207,8 @@ namespace Fenlefen.Applications.Studio.Renderers
                         {
                             // On an open mesh a boundary edge lacks one halfedge or face, so the
                             // lookup fails; this turns that into a clear message.
+                            Gl.glEnd();
+                            Gl.glEndList();
                             throw new NullReferenceException("Mesh must be closed for shadow rendering.", exc);
                         }
                     Gl.glEnd();

@@ -92,7 +92,7 @@ namespace Fenlefen.Applications.Studio.Renderers
                 CgGl.cgGLSetStateMatrixParameter(modelViewCgName, CgGl.CG_GL_MODELVIEW_MATRIX, CgGl.CG_GL_MATRIX_IDENTITY);
                 CgGl.cgGLSetStateMatrixParameter(modelViewProjCgName, CgGl.CG_GL_MODELVIEW_PROJECTION_MATRIX, CgGl.CG_GL_MATRIX_IDENTITY);
                 CgGl.cgGLSetStateMatrixParameter(modelViewITCgName, CgGl.CG_GL_MODELVIEW_MATRIX, CgGl.CG_GL_MATRIX_INVERSE_TRANSPOSE);
-                CgGl.cgGLSetTextureParameter(map0CgName, textureNames[e.TextureIndex]);
+                CgGl.cgGLSetTextureParameter(map0CgName, textureNames != null ? textureNames[e.TextureIndex] : 0);
                 CgGl.cgGLEnableTextureParameter(map0CgName);
 
                 Gl.glCallList(meshDisplayListsBase + e.MeshIndex);
