@@ -243,17 +243,25 @@ namespace Fenlefen.Applications.Studio
 
 			if (dialog.ShowDialog() == DialogResult.OK)
 			{
-				try
+				SaveSettings(control, dialog.FileName);
+			}
+		}
+
+		/// <summary>
+		/// Writes the marked properties of a control to an XML file.
+		/// </summary>
+		private void SaveSettings(Control control, string fileName)
+		{
+			try
+			{
+				using (Stream stream = File.Create(fileName))
 				{
-					using (Stream stream = File.Create(dialog.FileName))
-					{
-						new XmlPropertySerializer(control.GetType()).Serialize(stream, control);
-					}
+					new XmlPropertySerializer(control.GetType()).Serialize(stream, control);
 				}
-				catch (Exception e)
-				{
-					MessageBox.Show("Unable to save settings '" + dialog.FileName + "':\n\n" + e.Message);
-				}
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show("Unable to save settings '" + fileName + "':\n\n" + e.Message);
 			}
 		}
 
@@ -269,20 +277,29 @@ namespace Fenlefen.Applications.Studio
 
 			if (dialog.ShowDialog() == DialogResult.OK)
 			{
-				try
-				{
-					using (Stream stream = File.OpenRead(dialog.FileName))
-					{
-						new XmlPropertySerializer(control.GetType()).Deserialize(stream, control);
-					}
-				}
-				catch (Exception e)
-				{
-					MessageBox.Show("Unable to load settings '" + dialog.FileName + "':\n\n" + e.Message);
-					return;
-				}
-				viewerForm.Draw();
+				LoadSettings(control, dialog.FileName);
 			}
+		}
+
+		/// <summary>
+		/// Reads the marked properties of a control from an XML file, then redraws with new
+		/// segments.
+		/// </summary>
+		private void LoadSettings(Control control, string fileName)
+		{
+			try
+			{
+				using (Stream stream = File.OpenRead(fileName))
+				{
+					new XmlPropertySerializer(control.GetType()).Deserialize(stream, control);
+				}
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show("Unable to load settings '" + fileName + "':\n\n" + e.Message);
+				return;
+			}
+			viewerForm.Draw();
 		}
 
 		//**********************************************************************
@@ -305,21 +322,29 @@ namespace Fenlefen.Applications.Studio
 
 			if (dialog.ShowDialog() == DialogResult.OK)
 			{
-				try
-				{
-					interpolator = SegmentationParametersInterpolator.FromXmlFile(
-						(SegmentationConfigControl)segmentationControl, dialog.FileName);
-				}
-				catch (Exception e2)
-				{
-					MessageBox.Show("Unable to load keyframes '" + dialog.FileName + "':\n\n" + e2.Message);
-					return;
-				}
-				keyframesLabel.Text = "Keyframes: " + Path.GetFileName(dialog.FileName);
-				// The parameters of the current frame apply at once.
-				interpolator.SetTime(time);
-				viewerForm.Draw();
+				LoadKeyframes(dialog.FileName);
 			}
+		}
+
+		/// <summary>
+		/// Loads keyframed segmentation parameters, which then follow the animation time, and
+		/// redraws with the parameters of the current frame.
+		/// </summary>
+		private void LoadKeyframes(string fileName)
+		{
+			try
+			{
+				interpolator = SegmentationParametersInterpolator.FromXmlFile(
+					(SegmentationConfigControl)segmentationControl, fileName);
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show("Unable to load keyframes '" + fileName + "':\n\n" + e.Message);
+				return;
+			}
+			keyframesLabel.Text = "Keyframes: " + Path.GetFileName(fileName);
+			interpolator.SetTime(time);
+			viewerForm.Draw();
 		}
 
 		private void loadSegmentationButton_Click(object sender, EventArgs e)

@@ -367,22 +367,22 @@ namespace Fenlefen.Applications.Studio
 					Gl.glRotatef(transform.Rotation.Y, 0, 1, 0);
 					Gl.glRotatef(transform.Rotation.X, 1, 0, 0);
 					break;
-				case RotateOrder.YXZ:
-					Gl.glRotatef(transform.Rotation.Y, 0, 1, 0);
-					Gl.glRotatef(transform.Rotation.Z, 0, 0, 1);
-					Gl.glRotatef(transform.Rotation.X, 1, 0, 0);
-					break;
-				case RotateOrder.ZXY:
-					Gl.glRotatef(transform.Rotation.Z, 0, 0, 1);
-					Gl.glRotatef(transform.Rotation.X, 1, 0, 0);
-					Gl.glRotatef(transform.Rotation.Y, 0, 1, 0);
-					break;
 				case RotateOrder.XZY:
-					Gl.glRotatef(transform.Rotation.X, 1, 0, 0);
+					Gl.glRotatef(transform.Rotation.Y, 0, 1, 0);
 					Gl.glRotatef(transform.Rotation.Z, 0, 0, 1);
+					Gl.glRotatef(transform.Rotation.X, 1, 0, 0);
+					break;
+				case RotateOrder.YXZ:
+					Gl.glRotatef(transform.Rotation.Z, 0, 0, 1);
+					Gl.glRotatef(transform.Rotation.X, 1, 0, 0);
 					Gl.glRotatef(transform.Rotation.Y, 0, 1, 0);
 					break;
 				case RotateOrder.YZX:
+					Gl.glRotatef(transform.Rotation.X, 1, 0, 0);
+					Gl.glRotatef(transform.Rotation.Z, 0, 0, 1);
+					Gl.glRotatef(transform.Rotation.Y, 0, 1, 0);
+					break;
+				case RotateOrder.ZXY:
 					Gl.glRotatef(transform.Rotation.Y, 0, 1, 0);
 					Gl.glRotatef(transform.Rotation.X, 1, 0, 0);
 					Gl.glRotatef(transform.Rotation.Z, 0, 0, 1);

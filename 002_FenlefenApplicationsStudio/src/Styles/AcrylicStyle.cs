@@ -161,8 +161,8 @@ namespace Fenlefen.Applications.Studio.Styles
             averageColor = ComputeAverageColors();
 
             maxColorChange = configControl.ColorTolerance;
-            // AngleTolerance is taken in radians, since Math.Cos expects radians.
-            minDirectionChangeDotProduct = (float)Math.Cos(configControl.AngleTolerance);
+            // AngleTolerance is in degrees; Math.Cos expects radians.
+            minDirectionChangeDotProduct = (float)Math.Cos(configControl.AngleTolerance * Math.PI / 180);
 
             // Clear to a transparent black background
             Gl.glClearColor(0, 0, 0, 0);

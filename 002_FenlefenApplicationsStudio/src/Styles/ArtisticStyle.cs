@@ -134,7 +134,7 @@ namespace Fenlefen.Applications.Studio.Styles
 
         /// <summary>
         /// Must pair with EnableOrthographicProjection and run after it: pops modelview, then
-        /// projection, then restores the saved matrix mode.
+        /// projection, then returns to the modelview matrix mode.
         /// </summary>
         protected void DisableOrthographicProjection()
         {
@@ -143,17 +143,17 @@ namespace Fenlefen.Applications.Studio.Styles
             Gl.glMatrixMode(Gl.GL_PROJECTION);
             Gl.glPopMatrix();
 
-            Gl.glPopAttrib();
+            Gl.glMatrixMode(Gl.GL_MODELVIEW);
         }
 
         /// <summary>
-        /// Maps one unit to one pixel with the origin at bottom-left; pushes state that
-        /// DisableOrthographicProjection pops in reverse order.
+        /// Maps one unit to one pixel with the origin at bottom-left; pushes matrices that
+        /// DisableOrthographicProjection pops in reverse order. The matrix mode is not saved with
+        /// GL_TRANSFORM_BIT: callers push attributes around this, and Mesa 22 forgets the changes
+        /// made inside a nested attribute level when the outer level pops.
         /// </summary>
         protected void EnableOrthographicProjection()
         {
-            Gl.glPushAttrib(Gl.GL_TRANSFORM_BIT);
-
             Gl.glMatrixMode(Gl.GL_PROJECTION);
             Gl.glPushMatrix();
             Gl.glLoadIdentity();

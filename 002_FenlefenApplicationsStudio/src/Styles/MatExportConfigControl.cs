@@ -137,7 +137,7 @@ namespace Fenlefen.Applications.Studio.Styles
         private void MatExportConfigControl_Load(object sender, EventArgs e)
         {
             // Default path is export.mat in the current working directory.
-            FileName = Environment.CurrentDirectory + "\\export.mat";
+            FileName = System.IO.Path.Combine(Environment.CurrentDirectory, "export.mat");
         }
 
         private void chooseFileNameButton_Click(object sender, EventArgs e)

@@ -138,8 +138,8 @@ namespace Fenlefen.Applications.Studio.Styles
 
                 outFile.Close();
 
-                // The message box appears on every successful draw, so each redraw with Export on
-                // rewrites the file and shows it again.
+                // "Export on next render": later redraws do not export again.
+                configControl.Export = false;
                 System.Windows.Forms.MessageBox.Show("Wrote mat file to:\n"
                     + configControl.FileName);
             }

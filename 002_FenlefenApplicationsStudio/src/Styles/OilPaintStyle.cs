@@ -128,7 +128,7 @@ namespace Fenlefen.Applications.Studio.Styles
 					n.Normalize();
 
 					// Compute the direction to the light.
-					Vector3F tangent = new Vector3F((float)x / (float)height - 0.5f, (float)(y - width / 2) / (float)height, 0);
+					Vector3F tangent = new Vector3F((float)(x - width / 2) / (float)height, (float)(y - height / 2) / (float)height, 0);
 					// The light position minus the pixel's offset from the image center gives the
 					// per-pixel light direction.
 					Vector3F surfaceNormal = light - tangent;
