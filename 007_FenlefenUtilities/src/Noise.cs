@@ -46,13 +46,13 @@ namespace Fenlefen.Utilities
 			int ba = permutation[b] + cellZ;
 			int bb = permutation[b + 1] + cellZ;
 
-			return Lerp(w,
-				Lerp(v,
-					Lerp(u, Gradient(permutation[aa], x, y, z), Gradient(permutation[ba], x - 1, y, z)),
-					Lerp(u, Gradient(permutation[ab], x, y - 1, z), Gradient(permutation[bb], x - 1, y - 1, z))),
-				Lerp(v,
-					Lerp(u, Gradient(permutation[aa + 1], x, y, z - 1), Gradient(permutation[ba + 1], x - 1, y, z - 1)),
-					Lerp(u, Gradient(permutation[ab + 1], x, y - 1, z - 1), Gradient(permutation[bb + 1], x - 1, y - 1, z - 1))));
+			return InterpolationFunctions.Linear(
+				InterpolationFunctions.Linear(
+					InterpolationFunctions.Linear(Gradient(permutation[aa], x, y, z), Gradient(permutation[ba], x - 1, y, z), u),
+					InterpolationFunctions.Linear(Gradient(permutation[ab], x, y - 1, z), Gradient(permutation[bb], x - 1, y - 1, z), u), v),
+				InterpolationFunctions.Linear(
+					InterpolationFunctions.Linear(Gradient(permutation[aa + 1], x, y, z - 1), Gradient(permutation[ba + 1], x - 1, y, z - 1), u),
+					InterpolationFunctions.Linear(Gradient(permutation[ab + 1], x, y - 1, z - 1), Gradient(permutation[bb + 1], x - 1, y - 1, z - 1), u), v), w);
 		}
 
 		/// <summary>
@@ -101,11 +101,6 @@ namespace Fenlefen.Utilities
 			float u = h < 8 ? x : y;
 			float v = h < 4 ? y : (h == 12 || h == 14 ? x : z);
 			return ((h & 1) == 0 ? u : -u) + ((h & 2) == 0 ? v : -v);
-		}
-
-		private static float Lerp(float t, float a, float b)
-		{
-			return a + t * (b - a);
 		}
 	}
 }

@@ -62,14 +62,6 @@ namespace Fenlefen.Meshes.Generic
 			internal EdgeCollection(Mesh<TEdgeTraits, TFaceTraits, THalfedgeTraits, TVertexTraits> m) { mesh = m; }
 
 			/// <summary>
-			/// Returns the edge at the given index.
-			/// </summary>
-			public Edge this[int index]
-			{
-				get { return mesh.edges[index]; }
-			}
-
-			/// <summary>
 			/// The number of edges.
 			/// </summary>
 			public int Count

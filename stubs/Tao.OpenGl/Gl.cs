@@ -99,7 +99,6 @@ namespace Tao.OpenGl
 		public const int GL_TEXTURE_MIN_FILTER = 0x2801;
 		public const int GL_TEXTURE_WRAP_S = 0x2802;
 		public const int GL_TEXTURE_WRAP_T = 0x2803;
-		public const int GL_TRANSFORM_BIT = 0x1000;
 		public const int GL_TRIANGLES = 0x0004;
 		public const int GL_UNPACK_ALIGNMENT = 0x0CF5;
 		public const int GL_UNSIGNED_BYTE = 0x1401;

@@ -29,7 +29,6 @@ namespace Tao.Platform.Windows
 		internal const int GLX_ACCUM_RED_SIZE = 14;
 		internal const int GLX_ACCUM_GREEN_SIZE = 15;
 		internal const int GLX_ACCUM_BLUE_SIZE = 16;
-		internal const int GLX_ACCUM_ALPHA_SIZE = 17;
 
 		internal const int VisualIDMask = 0x1;
 		internal const int VisualScreenMask = 0x2;

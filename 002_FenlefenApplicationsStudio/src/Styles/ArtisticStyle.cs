@@ -149,8 +149,8 @@ namespace Fenlefen.Applications.Studio.Styles
         /// <summary>
         /// Maps one unit to one pixel with the origin at bottom-left; pushes matrices that
         /// DisableOrthographicProjection pops in reverse order. The matrix mode is not saved with
-        /// GL_TRANSFORM_BIT: callers push attributes around this, and Mesa 22 forgets the changes
-        /// made inside a nested attribute level when the outer level pops.
+        /// GL_TRANSFORM_BIT: callers push attributes around this, and with that push nested inside
+        /// theirs, Mesa 22 left depth test, depth writes and culling off after the callers' pops.
         /// </summary>
         protected void EnableOrthographicProjection()
         {
