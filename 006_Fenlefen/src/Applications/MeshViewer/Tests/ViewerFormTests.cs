@@ -1,16 +1,13 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Fenlefen.OpenGL;
 using NUnit.Framework;
+using static Fenlefen.Applications.Tests.FormDriver;
 
 namespace Fenlefen.Applications.MeshViewer.Tests
 {
@@ -21,7 +18,6 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 	[TestFixture]
 	public class ViewerFormTests
 	{
-		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 		const string Plane = "v -1 -1 0\nv 1 -1 0\nv 1 1 0\nv -1 1 0\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nf 1/1 2/2 3/3\nf 1/1 3/3 4/4\n";
 		/// <summary>Normals per face, so face vertex normals differ from vertex normals.</summary>
 		const string Tetrahedron = "v 1 1 1\nv -1 -1 1\nv -1 1 -1\nv 1 -1 -1\nvn -1 1 1\nvn 1 -1 1\nvn 1 1 -1\nvn -1 -1 -1\n" +
@@ -35,7 +31,7 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 		{
 			form = new ViewerForm();
 			form.Show();
-			view = (OpenGLCameraControl)Field("openGLControl");
+			view = (OpenGLCameraControl)Field(form, "openGLControl");
 		}
 
 		[TearDown]
@@ -63,18 +59,18 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 					obj.AppendFormat("f {0} {1} {2}\nf {0} {2} {3}\n", i, i + 1, i + 151, i + 150);
 			string grid = Temp("Grid.obj", obj.ToString());
 			Assert.Greater(new FileInfo(grid).Length, 1048576);
-			ToolStripItem bar = (ToolStripItem)Field("toolStripProgressBar1");
+			ToolStripItem bar = (ToolStripItem)Field(form, "toolStripProgressBar1");
 
 			OpenMesh(grid);
 			Assert.AreEqual("Loading mesh... (press escape to cancel)", Status);
 			Assert.IsTrue(bar.Visible);
 			Key((char)Keys.Escape);
-			Wait(() => true, 2);
+			Pump(() => false, 2);
 			Assert.AreEqual("Mesh loading canceled", Status);
 			Assert.IsFalse(bar.Visible);
 
 			OpenMesh(grid);
-			Wait(() => Status.StartsWith("Loading"), 120);
+			Pump(() => !Status.StartsWith("Loading"), 120);
 			Assert.AreEqual("Loaded 66901 edges, 44402 faces, 22500 vertices", Status);
 		}
 
@@ -187,30 +183,25 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 			{
 				int[] before = Shown();
 				int at = 300;
-				foreach (string e in new[] { "OnMouseDown", "OnMouseMove", "OnMouseUp" })
-					typeof(Control).GetMethod(e, Private).Invoke(view, new object[] { new MouseEventArgs(b, 1, at += 10, at, 0) });
+				foreach (string e in new[] { "MouseDown", "MouseMove", "MouseUp" })
+					Raise(view, e, new MouseEventArgs(b, 1, at += 10, at, 0));
 				Assert.IsFalse(before.SequenceEqual(Shown()), b.ToString());
 			}
 		}
 
-		object Field(string name)
-		{
-			return typeof(ViewerForm).GetField(name, Private).GetValue(form);
-		}
-
 		ToolStripItem Item(string name)
 		{
-			return (ToolStripItem)Field(name + "ToolStripMenuItem");
+			return (ToolStripItem)Field(form, name + "ToolStripMenuItem");
 		}
 
 		string Status
 		{
-			get { return ((ToolStripItem)Field("toolStripStatusLabel1")).Text; }
+			get { return ((ToolStripItem)Field(form, "toolStripStatusLabel1")).Text; }
 		}
 
 		void Key(char c)
 		{
-			typeof(Control).GetMethod("OnKeyPress", Private).Invoke(view, new object[] { new KeyPressEventArgs(c) });
+			Raise(view, "KeyPress", new KeyPressEventArgs(c));
 		}
 
 		void OpenMesh(string file)
@@ -221,37 +212,13 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 		/// <summary>The pixels the screen shows in the view.</summary>
 		int[] Shown()
 		{
-			Wait(() => true, 0.2);
-			using (Bitmap b = new Bitmap(view.Width, view.Height))
-			{
-				using (Graphics g = Graphics.FromImage(b))
-					g.CopyFromScreen(view.PointToScreen(Point.Empty), Point.Empty, view.Size);
+			using (Bitmap b = Applications.Tests.FormDriver.Shown(view, 0.2))
 				return Pixels(b);
-			}
 		}
 
 		Color Centre()
 		{
 			return Color.FromArgb(Shown()[view.Width * (view.Height / 2) + view.Width / 2]);
-		}
-
-		static int[] Pixels(Bitmap b)
-		{
-			BitmapData d = b.LockBits(new Rectangle(Point.Empty, b.Size), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-			int[] p = new int[b.Width * b.Height];
-			Marshal.Copy(d.Scan0, p, 0, p.Length);
-			b.UnlockBits(d);
-			return p;
-		}
-
-		static void Wait(Func<bool> busy, double seconds)
-		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			do
-			{
-				Application.DoEvents();
-				Thread.Sleep(20);
-			} while (DateTime.Now < end && busy());
 		}
 
 		static string Temp(string name, string text)
@@ -280,11 +247,6 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 			timer.Dispose();
 		}
 
-		static IEnumerable<Control> Controls(Control c)
-		{
-			return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
-		}
-
 		/// <summary>Picks the file type (unless -1), types the name, presses Open or Save.</summary>
 		static void Choose(Form dialog, string file, int type)
 		{
@@ -300,7 +262,7 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 			string text = null;
 			Answer(action, box =>
 			{
-				text = (string)box.GetType().GetField("msgbox_text", Private).GetValue(box);
+				text = (string)Field(box, "msgbox_text");
 				Controls(box).OfType<Button>().First().PerformClick();
 			});
 			return text;

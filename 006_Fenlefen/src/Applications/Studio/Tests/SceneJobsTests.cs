@@ -4,12 +4,11 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Fenlefen.Meshes.Custom.TriangleMeshes.Scenes;
 using Fenlefen.OpenGL;
 using NUnit.Framework;
+using static Fenlefen.Applications.Tests.FormDriver;
 
 namespace Fenlefen.Applications.Studio.Tests
 {
@@ -22,7 +21,6 @@ namespace Fenlefen.Applications.Studio.Tests
 	[TestFixture]
 	public class SceneJobsTests
 	{
-		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 		string directory, temp;
 		ViewerForm form;
 		OpenGLCameraControl view;
@@ -37,7 +35,7 @@ namespace Fenlefen.Applications.Studio.Tests
 			Directory.CreateDirectory(temp);
 			form = new ViewerForm();
 			form.Show();
-			view = (OpenGLCameraControl)Field("openGLControl");
+			view = (OpenGLCameraControl)Field(form, "openGLControl");
 		}
 
 		[TearDown]
@@ -63,7 +61,7 @@ namespace Fenlefen.Applications.Studio.Tests
 
 			File.WriteAllText(traits, File.ReadAllText(traits).Replace("<int>0</int>", "<int>4</int>"));
 			Open("Example.scene.xml");
-			Assert.AreEqual(new[] { 4, 4, 4 }, ((SceneTraits)Field("sceneTraits")).Groups);
+			Assert.AreEqual(new[] { 4, 4, 4 }, ((SceneTraits)Field(form, "sceneTraits")).Groups);
 			File.Delete(traits);
 
 			string many = Path.Combine(temp, "Many.scene.xml");
@@ -90,7 +88,7 @@ namespace Fenlefen.Applications.Studio.Tests
 				using (Bitmap saved = new Bitmap(file))
 				{
 					Assert.AreEqual(format.Guid, saved.RawFormat.Guid);
-					Assert.Less(Difference(saved, Shown()), 3, format.ToString());
+					Assert.Less(Difference(saved, Shown(view, 0.3)), 3, format.ToString());
 				}
 			}
 		}
@@ -99,8 +97,8 @@ namespace Fenlefen.Applications.Studio.Tests
 		public void PlaybackPlaysPausesStopsAndFollowsSliderAndFrameBox()
 		{
 			Open("Example.scene.xml");
-			TrackBar slider = (TrackBar)Field("frameTrackBar");
-			NumericUpDown box = (NumericUpDown)Field("frameNumericUpDown");
+			TrackBar slider = (TrackBar)Field(form, "frameTrackBar");
+			NumericUpDown box = (NumericUpDown)Field(form, "frameNumericUpDown");
 			Bitmap first = view.CopyColorBuffer();
 			Key('p');
 			Assert.AreEqual("Playing animation", Status);
@@ -157,12 +155,12 @@ namespace Fenlefen.Applications.Studio.Tests
 			Open("Example.scene.xml");
 			// Unlit, only the checker texture's greys are left (153 at most).
 			Key('l');
-			Assert.IsFalse(((ToolStripMenuItem)Field("lightsToolStripMenuItem")).Checked);
+			Assert.IsFalse(((ToolStripMenuItem)Field(form, "lightsToolStripMenuItem")).Checked);
 			List<Color> shown = Objects(view.CopyColorBuffer());
 			Assert.That(shown.All(c => c.R == c.G && c.G == c.B && c.R <= 153));
 			// Without texture either, everything is plain white.
 			Key('t');
-			Assert.IsFalse(((ToolStripMenuItem)Field("textureToolStripMenuItem")).Checked);
+			Assert.IsFalse(((ToolStripMenuItem)Field(form, "textureToolStripMenuItem")).Checked);
 			Assert.That(Objects(view.CopyColorBuffer()).All(c => c.ToArgb() == Color.White.ToArgb()));
 		}
 
@@ -175,8 +173,8 @@ namespace Fenlefen.Applications.Studio.Tests
 		public void ShadowsAndToonRenderersDrawAndShadowsNeedClosedMeshes()
 		{
 			Open("Example.scene.xml");
-			Click("shadowsToolStripMenuItem");
-			Assert.IsTrue(((ToolStripMenuItem)Field("shadowsToolStripMenuItem")).Checked);
+			Click(form, "shadowsToolStripMenuItem");
+			Assert.IsTrue(((ToolStripMenuItem)Field(form, "shadowsToolStripMenuItem")).Checked);
 			Assert.IsNotEmpty(Objects(view.CopyColorBuffer()));
 
 			// No texture, a box and an open triangle.
@@ -188,12 +186,12 @@ namespace Fenlefen.Applications.Studio.Tests
 				Path.GetFullPath("Box.obj") + "</Mesh><Mesh>" + triangle + "</Mesh><Element/><Element>" +
 				"<MeshIndex>1</MeshIndex><Transform><Translate><X>2</X></Translate></Transform></Element></Scene>");
 			Open(scene);
-			Click("toonRendererToolStripMenuItem");
+			Click(form, "toonRendererToolStripMenuItem");
 			Assert.IsNotEmpty(Objects(view.CopyColorBuffer()));
 
-			Click("shadowsToolStripMenuItem");
+			Click(form, "shadowsToolStripMenuItem");
 			Assert.AreEqual("Mesh must be closed for shadow rendering.", Status);
-			Assert.IsTrue(((ToolStripMenuItem)Field("defaultToolStripMenuItem")).Checked);
+			Assert.IsTrue(((ToolStripMenuItem)Field(form, "defaultToolStripMenuItem")).Checked);
 			Assert.IsNotEmpty(Objects(view.CopyColorBuffer()));
 			// The renderer that failed must not throw from its finalizer.
 			GC.Collect();
@@ -233,7 +231,7 @@ namespace Fenlefen.Applications.Studio.Tests
 		public void ExitClosesTheWindow()
 		{
 			Open("Example.scene.xml");
-			Click("exitToolStripMenuItem");
+			Click(form, "exitToolStripMenuItem");
 			Assert.IsTrue(form.IsDisposed);
 			// A renderer left undisposed would throw from its finalizer.
 			GC.Collect();
@@ -249,7 +247,7 @@ namespace Fenlefen.Applications.Studio.Tests
 			Set("sceneLoader", loader);
 			loader.SceneLoaded += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form,
 				typeof(ViewerForm).GetMethod("sceneLoader_SceneLoaded", Private));
-			((ToolStripItem)Field("toolStripStatusLabel")).Text = "Loading scene...";
+			((ToolStripItem)Field(form, "toolStripStatusLabel")).Text = "Loading scene...";
 			loader.Load(file);
 			if (wait)
 				Pump(() => Status.StartsWith("Loaded"), 10);
@@ -257,12 +255,7 @@ namespace Fenlefen.Applications.Studio.Tests
 
 		string Status
 		{
-			get { return ((ToolStripItem)Field("toolStripStatusLabel")).Text; }
-		}
-
-		object Field(string name)
-		{
-			return typeof(ViewerForm).GetField(name, Private).GetValue(form);
+			get { return ((ToolStripItem)Field(form, "toolStripStatusLabel")).Text; }
 		}
 
 		void Set(string name, object value)
@@ -270,42 +263,17 @@ namespace Fenlefen.Applications.Studio.Tests
 			typeof(ViewerForm).GetField(name, Private).SetValue(form, value);
 		}
 
-		void Click(string item)
-		{
-			((ToolStripItem)Field(item)).PerformClick();
-		}
-
 		/// <summary>A key typed in the view, offered to the form first as the message loop does.</summary>
 		void Key(char key)
 		{
 			Message message = Message.Create(view.Handle, 0x0102, (IntPtr)key, IntPtr.Zero); // WM_CHAR
 			if (!view.PreProcessMessage(ref message))
-				typeof(Control).GetMethod("OnKeyPress", Private).Invoke(view, new object[] { new KeyPressEventArgs(key) });
+				Raise(view, "KeyPress", new KeyPressEventArgs(key));
 		}
 
 		void Mouse(string handler, MouseButtons button, int x, int y)
 		{
-			typeof(Control).GetMethod("On" + handler, Private).Invoke(view, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
-		}
-
-		static void Pump(Func<bool> done, double seconds)
-		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!done() && DateTime.Now < end)
-			{
-				Application.DoEvents();
-				Thread.Sleep(10);
-			}
-		}
-
-		/// <summary>What the screen shows in the view.</summary>
-		Bitmap Shown()
-		{
-			Pump(() => false, 0.3);
-			Bitmap b = new Bitmap(view.Width, view.Height);
-			using (Graphics g = Graphics.FromImage(b))
-				g.CopyFromScreen(view.PointToScreen(Point.Empty), Point.Empty, view.Size);
-			return b;
+			Raise(view, handler, new MouseEventArgs(button, 1, x, y, 0));
 		}
 
 		/// <summary>The pixels that differ from the background (the top left corner).</summary>

@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using Fenlefen.Applications.Studio.Styles;
 using Fenlefen.Matlab;
 using Fenlefen.Meshes.Custom.TriangleMeshes.Scenes;
 using NUnit.Framework;
+using static Fenlefen.Applications.Tests.FormDriver;
 
 namespace Fenlefen.Applications.Studio.Tests
 {
@@ -25,7 +22,6 @@ namespace Fenlefen.Applications.Studio.Tests
 	[TestFixture]
 	public class StylesTests
 	{
-		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 		string temp;
 		ViewerForm form;
 		Form configForm;
@@ -61,7 +57,7 @@ namespace Fenlefen.Applications.Studio.Tests
 		public void Stop()
 		{
 			// None disposes the style and the segmentation (and with it the MATLAB engine).
-			Click("noneToolStripMenuItem");
+			Click(form, "noneToolStripMenuItem");
 			form.Close();
 			form.Dispose();
 			Directory.Delete(temp, true);
@@ -88,14 +84,14 @@ namespace Fenlefen.Applications.Studio.Tests
 			}
 			Assert.AreEqual(18, drawn.Count);
 			// No style leaves OpenGL state behind that changes the plain rendering.
-			Click("noneToolStripMenuItem");
+			Click(form, "noneToolStripMenuItem");
 			Assert.Less(Differing(drawn["None"], Pixels(Shown())), 0.001);
 		}
 
 		[Test]
 		public void MatExportWritesTheTenMatricesOnceWithTheSceneValues()
 		{
-			Click("matExportToolStripMenuItem");
+			Click(form, "matExportToolStripMenuItem");
 			Pump(() => false, 0.3);
 			MatExportConfigControl control = (MatExportConfigControl)StyleControl;
 			control.FileName = Path.Combine(temp, "scene.mat");
@@ -149,7 +145,7 @@ namespace Fenlefen.Applications.Studio.Tests
 		[Test]
 		public void SegmentationLabelsEveryPixelWithAutomaticOrFixedThresholdAndCoherency()
 		{
-			Click("highlightSegmentsToolStripMenuItem");
+			Click(form, "highlightSegmentsToolStripMenuItem");
 			Pump(() => false, 0.3);
 			SegmentationConfigControl control = SegmentationControl;
 			int automatic = Segmented();
@@ -170,7 +166,7 @@ namespace Fenlefen.Applications.Studio.Tests
 		[Test]
 		public void MatlabSegmentationGroupsTheCondensedNodesThroughOctave()
 		{
-			Click("highlightSegmentsToolStripMenuItem");
+			Click(form, "highlightSegmentsToolStripMenuItem");
 			Pump(() => false, 0.3);
 			// Without MATLAB every condensed node is a segment; Segment.m joins the two
 			// one-pixel nodes to their neighbours.
@@ -183,7 +179,7 @@ namespace Fenlefen.Applications.Studio.Tests
 		[Test]
 		public void StyleSettingChangesTheImageAndSavesAndLoads()
 		{
-			Click("toonToolStripMenuItem");
+			Click(form, "toonToolStripMenuItem");
 			int[] plain = Pixels(Shown());
 			ToonConfigControl control = (ToonConfigControl)StyleControl;
 			control.UseContours = true;
@@ -205,7 +201,7 @@ namespace Fenlefen.Applications.Studio.Tests
 		[Test]
 		public void KeyframesDriveTheSegmentationParametersDuringPlayback()
 		{
-			Click("highlightSegmentsToolStripMenuItem");
+			Click(form, "highlightSegmentsToolStripMenuItem");
 			Pump(() => false, 0.3);
 			SegmentationConfigControl control = SegmentationControl;
 			configForm.GetType().GetMethod("LoadKeyframes", Private)
@@ -259,16 +255,6 @@ namespace Fenlefen.Applications.Studio.Tests
 			get { return (SegmentationConfigControl)configForm.GetType().GetProperty("SegmentationControl").GetValue(configForm, null); }
 		}
 
-		static object Field(object o, string name)
-		{
-			return o.GetType().GetField(name, Private).GetValue(o);
-		}
-
-		void Click(string item)
-		{
-			((ToolStripItem)Field(form, item)).PerformClick();
-		}
-
 		/// <summary>The configuration window's Redraw button.</summary>
 		void Redraw()
 		{
@@ -303,34 +289,10 @@ namespace Fenlefen.Applications.Studio.Tests
 			return closed;
 		}
 
-		static void Pump(Func<bool> done, double seconds)
-		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!done() && DateTime.Now < end)
-			{
-				Application.DoEvents();
-				Thread.Sleep(10);
-			}
-		}
-
 		/// <summary>What the screen shows in the view, once pending redraws ran.</summary>
 		Bitmap Shown()
 		{
-			Pump(() => false, 0.3);
-			Control view = (Control)Field(form, "openGLControl");
-			Bitmap b = new Bitmap(view.Width, view.Height, PixelFormat.Format32bppArgb);
-			using (Graphics g = Graphics.FromImage(b))
-				g.CopyFromScreen(view.PointToScreen(Point.Empty), Point.Empty, view.Size);
-			return b;
-		}
-
-		static int[] Pixels(Bitmap b)
-		{
-			BitmapData data = b.LockBits(new Rectangle(Point.Empty, b.Size), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-			int[] pixels = new int[b.Width * b.Height];
-			Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
-			b.UnlockBits(data);
-			return pixels;
+			return Applications.Tests.FormDriver.Shown((Control)Field(form, "openGLControl"), 0.3);
 		}
 
 		/// <summary>The share of pixels whose colours differ by more than a little.</summary>
