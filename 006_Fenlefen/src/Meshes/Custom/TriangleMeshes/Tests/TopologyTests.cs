@@ -76,6 +76,8 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Tests
 			bool raised = false;
 			loader.MeshLoaded += delegate { raised = true; };
 			loader.Load(file);
+			// As a user presses Esc: once loading is under way.
+			Thread.Sleep(50);
 			loader.Abort();
 			for (int i = 0; i < 300 && loader.IsAlive; i++)
 				Thread.Sleep(100);
