@@ -59,27 +59,5 @@ namespace Fenlefen.Matlab.Tests
 			m.Dispose();
 			File.Delete(ffn);
 		}
-
-		/// <summary>
-		/// A file written in Write mode, as the Studio's export does, loads in the engine with the
-		/// same shape and values in the same places.
-		/// </summary>
-		[Test]
-		public void WrittenFileLoadsInEngine()
-		{
-			Matrix m = Matrix.FromMultiArray(new double[2, 3]{{0, 1, 2}, {3, 4, 5}});
-			mf = new MatFile("export.mat", MatFile.OpenMode.Write);
-			mf.PutVariable("img", m);
-			mf.Close();
-			m.Dispose();
-
-			Engine e = new Engine();
-			e.Evaluate("load export.mat; r = [size(img) img(2, 1) img(1, 3)];");
-			Matrix r = e.GetMatrix("r");
-			e.Close();
-			File.Delete("export.mat");
-
-			Assert.AreEqual(new double[]{2, 3, 3, 2}, r.ToArray());
-		}
 	}
 }

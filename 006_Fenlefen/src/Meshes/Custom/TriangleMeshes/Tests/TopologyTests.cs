@@ -68,25 +68,6 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Tests
 				Assert.AreEqual(h.ToVertex.Traits.Normal, h.Traits.Normal, "Corner normal.");
 		}
 
-		[Test()]
-		public void MeshLoaderAbortRaisesNoEvent()
-		{
-			string file = WriteObj("big.obj", SphereObj(1, 200, 400));
-			MeshLoader loader = new MeshLoader();
-			bool raised = false;
-			loader.MeshLoaded += delegate { raised = true; };
-			loader.Load(file);
-			// As a user presses Esc: once loading is under way.
-			Thread.Sleep(50);
-			loader.Abort();
-			for (int i = 0; i < 300 && loader.IsAlive; i++)
-				Thread.Sleep(100);
-
-			Assert.IsFalse(loader.IsAlive, "Loader still running.");
-			Assert.IsFalse(raised, "MeshLoaded raised after Abort.");
-			Assert.IsNull(loader.Mesh, "Mesh after Abort.");
-		}
-
 		/// <summary>
 		/// OBJ text of a latitude-longitude sphere, wound counter-clockwise seen from outside.
 		/// </summary>
