@@ -1335,6 +1335,17 @@ namespace Fenlefen.Applications.MeshViewer
         }
 
         /// <summary>
+        /// Mono treats a plain key as a menu mnemonic (v opens View), Windows only with Alt: the
+        /// view's keys must reach the view.
+        /// </summary>
+        /// <param name="charCode">The character.</param>
+        /// <returns>Whether a mnemonic took the character.</returns>
+        protected override bool ProcessDialogChar(char charCode)
+        {
+            return (ModifierKeys & Keys.Alt) != 0 && base.ProcessDialogChar(charCode);
+        }
+
+        /// <summary>
         /// Handles key press events.
         /// </summary>
         /// <param name="sender">The sender.</param>

@@ -3,8 +3,8 @@ namespace Fenlefen.Applications.Studio
     using System.Windows.Forms;
 
     /// <summary>
-    /// Enter is swallowed so the box does not beep or pass the key on; every other key works as
-    /// usual.
+    /// Enter is swallowed so the box does not beep or pass the key on, and commits the typed value
+    /// (Mono's box commits it only in the key press this skips); every other key works as usual.
     /// </summary>
     class QuietNumericUpDown : NumericUpDown
     {
@@ -12,6 +12,7 @@ namespace Fenlefen.Applications.Studio
         {
             if (e.KeyChar == '\r')
             {
+                ValidateEditText();
                 e.Handled = true;
             }
             else

@@ -35,6 +35,14 @@ namespace Fenlefen.Applications.Tests
 			typeof(Control).GetMethod("On" + name, Private).Invoke(control, new object[] { e });
 		}
 
+		/// <summary>Types the key in the view: through the form's key processing, as a menu's mnemonic may take it, then to the view.</summary>
+		internal static void Key(Control view, char key)
+		{
+			Message message = Message.Create(view.Handle, 0x0102, (IntPtr)key, IntPtr.Zero); // WM_CHAR
+			if (!view.PreProcessMessage(ref message))
+				Raise(view, "KeyPress", new KeyPressEventArgs(key));
+		}
+
 		/// <summary>Runs the message loop until done or the time is up.</summary>
 		internal static void Pump(Func<bool> done, double seconds)
 		{

@@ -201,7 +201,7 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 
 		void Key(char c)
 		{
-			Raise(view, "KeyPress", new KeyPressEventArgs(c));
+			Applications.Tests.FormDriver.Key(view, c);
 		}
 
 		void OpenMesh(string file)

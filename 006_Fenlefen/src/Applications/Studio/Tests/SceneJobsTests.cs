@@ -124,7 +124,10 @@ namespace Fenlefen.Applications.Studio.Tests
 			slider.Value = 10;
 			typeof(TrackBar).GetMethod("OnScroll", Private).Invoke(slider, new object[] { EventArgs.Empty });
 			Assert.AreEqual(10, box.Value);
-			box.Value = 5;
+			// Typed in the box, then Enter.
+			TextBox typed = box.Controls.OfType<TextBox>().Single();
+			typed.Text = "5";
+			Raise(typed, "KeyPress", new KeyPressEventArgs('\r'));
 			Assert.AreEqual(5, slider.Value);
 		}
 
@@ -204,6 +207,8 @@ namespace Fenlefen.Applications.Studio.Tests
 			Open("Example.scene.xml");
 			Mouse("MouseClick", MouseButtons.Left, 300, 400);
 			StringAssert.StartsWith("(300, 79): element 2, depth: ", Status);
+			Mouse("MouseClick", MouseButtons.Left, 418, 244);
+			StringAssert.StartsWith("(418, 235): element 1, depth: ", Status);
 			Mouse("MouseClick", MouseButtons.Left, 10, 10);
 			StringAssert.StartsWith("(10, 469): element -1, depth: 128, normal: ", Status);
 			Mouse("MouseClick", MouseButtons.Right, 10, 10);
@@ -255,7 +260,14 @@ namespace Fenlefen.Applications.Studio.Tests
 
 		string Status
 		{
-			get { return ((ToolStripItem)Field(form, "toolStripStatusLabel")).Text; }
+			get
+			{
+				// What the user reads: the label whole in the strip, not moved to its hidden overflow.
+				ToolStripItem label = (ToolStripItem)Field(form, "toolStripStatusLabel");
+				Assert.AreEqual(ToolStripItemPlacement.Main, label.Placement, label.Text);
+				Assert.GreaterOrEqual(label.Width, label.GetPreferredSize(Size.Empty).Width, label.Text);
+				return label.Text;
+			}
 		}
 
 		void Set(string name, object value)
@@ -266,9 +278,7 @@ namespace Fenlefen.Applications.Studio.Tests
 		/// <summary>A key typed in the view, offered to the form first as the message loop does.</summary>
 		void Key(char key)
 		{
-			Message message = Message.Create(view.Handle, 0x0102, (IntPtr)key, IntPtr.Zero); // WM_CHAR
-			if (!view.PreProcessMessage(ref message))
-				Raise(view, "KeyPress", new KeyPressEventArgs(key));
+			Applications.Tests.FormDriver.Key(view, key);
 		}
 
 		void Mouse(string handler, MouseButtons button, int x, int y)
