@@ -60,14 +60,20 @@ namespace Fenlefen.Applications.Studio.Styles
 					{
 						// IDs beyond the palette wrap, so elements whose IDs differ by a multiple
 						// of its length share a color.
-						color[y, x, 0] = colors[id % colors.Length][0];
-						color[y, x, 1] = colors[id % colors.Length][1];
-						color[y, x, 2] = colors[id % colors.Length][2];
+						color[y, x, 0] = colors[ColorIndex(id) % colors.Length][0];
+						color[y, x, 1] = colors[ColorIndex(id) % colors.Length][1];
+						color[y, x, 2] = colors[ColorIndex(id) % colors.Length][2];
 					}
 				}
 			}
 
 			Gl.glDrawPixels(width, height, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, color);
+		}
+
+		/// <summary>The palette entry of the element with the given ID: the ID itself.</summary>
+		protected virtual int ColorIndex(int id)
+		{
+			return id;
 		}
 	}
 }
