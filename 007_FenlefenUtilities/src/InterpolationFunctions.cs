@@ -166,21 +166,22 @@ namespace Fenlefen.Utilities {
 			QuaternionF q = new QuaternionF();
 			float cosOmega = QuaternionF.DotProduct(start, end);
 
-			// A dot product of 1 means identical unit quaternions. The threshold keeps sinOmega
-			// away from zero.
-			if ((1.0F - cosOmega) < 0.000001F) {
-				return Linear(start, end, t);
+			// A dot product of 1 means identical unit quaternions, and -1 the same rotation with
+			// the opposite sign. The threshold keeps sinOmega away from zero.
+			if ((1.0F - Math.Abs(cosOmega)) < 0.000001F) {
+				return Linear(start, cosOmega < 0.0F ? -1.0F * end : end, t);
 			}
 
 			// Acos needs cosOmega in [-1,1]. Inputs that are not unit length can push it outside
 			// that range and give NaN.
-			float omega = (float) Math.Acos(cosOmega);
+			float omega = (float) Math.Acos(Math.Abs(cosOmega));
 			float sinOmega = MathFunctions.Sin(omega);
 			float invSinOmega = MathFunctions.Sin((1.0F - t) * omega) / sinOmega;
 			float sinOmegaT = MathFunctions.Sin(t * omega) / sinOmega;
 
-			// A negative dot product means the quaternions lie in opposite hemispheres. The start
-			// weight's sign is flipped after the angle was taken from the unflipped dot product.
+			// A negative dot product means the quaternions lie in opposite hemispheres, so the angle
+			// is taken from its absolute value and the start weight's sign is flipped to follow the
+			// shortest arc.
 			if (cosOmega < 0.0F) {
 				invSinOmega = -invSinOmega;
 			}

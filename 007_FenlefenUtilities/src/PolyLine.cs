@@ -153,7 +153,7 @@ namespace Fenlefen.Utilities
                 if (j < 0)
                 {
                     if (loop)
-                        j = points.Count - 2;
+                        j = points.Count - 1;
                     else
                         j = 0;
                 }
@@ -162,13 +162,16 @@ namespace Fenlefen.Utilities
                 if (k > points.Count - 1)
                 {
                     if (loop)
-                        k = 1;
+                        k = 0;
                     else
                         k = points.Count - 1;
                 }
 
                 list.Add(InterpolationFunctions.CatmullRom(points[i - 1], points[i], points[j], points[k], 0.5f));
             }
+
+            if (points.Count > 0)
+                list.Add(points[points.Count - 1]);
 
             // Closes the loop with one more midpoint between the last and first points; this needs
             // at least two points, or the indexing throws.
@@ -178,8 +181,6 @@ namespace Fenlefen.Utilities
                     points[points.Count - 2], points[1], 0.5f));
             }
 
-            // The last original point is not copied across for open lines, since the loop above
-            // only adds points[i - 1].
             points = list;
         }
 
@@ -252,7 +253,7 @@ namespace Fenlefen.Utilities
         public void Resample(float sampleLength)
         {
             if (sampleLength <= 0.0f)
-                throw new ArgumentOutOfRangeException("Sample length must be positive.");
+                throw new ArgumentOutOfRangeException("sampleLength", "Sample length must be positive.");
 
             if (points.Count < 2)
                 return;

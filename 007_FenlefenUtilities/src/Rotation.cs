@@ -41,10 +41,9 @@ namespace Fenlefen.Utilities
 			set
 			{
 				x = value;
-				// Normalises to [0, 360), e.g. 370 becomes 10 and -30 becomes 330. A negative
-				// exact multiple such as -360 yields 360.
+				// Normalises to [0, 360), e.g. 370 becomes 10, -30 becomes 330 and -360 becomes 0.
 				if ( x >= 360 ) x %= 360;
-				else if ( x < 0 ) x = 360 + x % 360;
+				else if ( x < 0 ) x = (360 + x % 360) % 360;
 			}
 		}
 
@@ -61,7 +60,7 @@ namespace Fenlefen.Utilities
 			{
 				y = value;
 				if ( y >= 360 ) y %= 360;
-				else if ( y < 0 ) y = 360 + y % 360;
+				else if ( y < 0 ) y = (360 + y % 360) % 360;
 			}
 		}
 
@@ -80,7 +79,7 @@ namespace Fenlefen.Utilities
 				if ( z >= 360 ) z %= 360;
 				// Unlike X and Y this is a second plain if, so a result of 360 from the first
 				// branch is not rechecked; the outcome matches the other axes.
-				if ( z < 0 ) z = 360 + z % 360;
+				if ( z < 0 ) z = (360 + z % 360) % 360;
 			}
 		}
 
@@ -210,13 +209,13 @@ namespace Fenlefen.Utilities
             // Near ±90 degrees about Z the other two angles are not separable, so X is fixed at 0
             // and the remainder goes into Y. Dividing by length lets unnormalised quaternions
             // work.
-            if (q.X * q.Y + q.Z * q.W > 0.449f * length)
+            if (q.X * q.Y + q.Z * q.W > 0.499f * length)
             {
                 result.XRadians = 0;
                 result.YRadians = 2 * (float)System.Math.Atan2(q.X, q.W);
                 result.ZRadians = (float)(System.Math.PI/2);
             }
-            else if (q.X * q.Y + q.Z * q.W < -0.449f * length)
+            else if (q.X * q.Y + q.Z * q.W < -0.499f * length)
             {
                 result.XRadians = 0;
 				result.YRadians = -2 * (float)System.Math.Atan2(q.X, q.W);

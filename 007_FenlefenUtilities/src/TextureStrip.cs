@@ -301,7 +301,7 @@ namespace Fenlefen.Utilities
 					if (j < 0)
 					{
 						if (loop)
-							j = (j % count) + count;
+							j = ((j % count) + count) % count;
 						else
 							j = 0;
 					}

@@ -65,9 +65,9 @@ namespace Fenlefen.Utilities.Colors
 		public ColorCieXyz ToColorCieXyz()
 		{
 			// The same reference white point as ColorCieXyz.ToColorCieLab.
-			float Xn = 31.271f/100.0f;
-			float Yn = 32.902f/100.0f;
-			float Zn = 35.827f/100.0f;
+			float Xn = 95.047f/100.0f;
+			float Yn = 100.000f/100.0f;
+			float Zn = 108.883f/100.0f;
 
 			float fy = (L + 16.0f) / 116.0f;
 			float fx = fy + A / 500.0f;

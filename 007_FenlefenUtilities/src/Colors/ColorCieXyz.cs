@@ -82,9 +82,9 @@ namespace Fenlefen.Utilities.Colors
 			
 			// The reference white point: XYZ values are divided by these before the cube-root
 			// step, so X, Y and Z are expected on the same 0..1 scale they use.
-			float Xn = 31.271f/100.0f;
-			float Yn = 32.902f/100.0f;
-			float Zn = 35.827f/100.0f;
+			float Xn = 95.047f/100.0f;
+			float Yn = 100.000f/100.0f;
+			float Zn = 108.883f/100.0f;
 			
 			float fx = X/Xn;
 			float fy = Y/Yn;

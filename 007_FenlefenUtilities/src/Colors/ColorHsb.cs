@@ -51,15 +51,14 @@ namespace Fenlefen.Utilities.Colors
 			}
 			set
 			{
-				// Wraps into [0,360). For example, 370 becomes 10 and -30 becomes 330. A value
-				// such as -360 gives 360, since -0 + 360 is 360.
+				// Wraps into [0,360). For example, 370 becomes 10 and -30 becomes 330; -360 gives 0.
 				hue = value;
 
 				// Wrap angle.
 				if (hue >= 360.0F)
 					hue = hue % 360;
 				else if (hue < 0)
-					hue = 360 + hue % 360;
+					hue = (360 + hue % 360) % 360;
 			}
 		}
 

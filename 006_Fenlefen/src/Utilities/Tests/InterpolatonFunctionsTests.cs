@@ -50,6 +50,11 @@ namespace Fenlefen.Utilities.Tests
 			
 			Assert.AreEqual(y, InterpolationFunctions.SphericalLinear(y, z, 0));
 			Assert.AreEqual(z, InterpolationFunctions.SphericalLinear(y, z, 1));
+
+			// -z is the same rotation as z, so the blend towards it takes the same shortest arc.
+			QuaternionF quarter = InterpolationFunctions.SphericalLinear(y, z, 0.25f);
+			QuaternionF flipped = InterpolationFunctions.SphericalLinear(y, -1 * z, 0.25f);
+			Assert.AreEqual(1, Math.Abs(QuaternionF.DotProduct(quarter, flipped)), 1e-5);
 		}
 	}
 }

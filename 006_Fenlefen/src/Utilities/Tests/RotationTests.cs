@@ -39,7 +39,7 @@ namespace Fenlefen.Utilities.Tests
 		[Test()]
 		public void QuaternionToEulerAngles()
 		{
-			float[] ax = new float[5]{ 0, 22.5f, 45, 90, 126 };
+			float[] ax = new float[6]{ 0, 22.5f, 45, 70, 90, 126 };
 
 			for(int i = 0; i < ax.Length; i++)
 			{

@@ -50,6 +50,11 @@ namespace Fenlefen.Utilities.Colors.Tests
 						Assert.IsTrue(MathFunctions.ApproxEquals(a.Green, c.Green, 1e-5f), "Green " + a.Green + ", " + c.Green);
 						Assert.IsTrue(MathFunctions.ApproxEquals(a.Blue, c.Blue, 1e-5f), "Blue " + a.Blue + ", " + c.Blue);
 					}
+			// White is the reference white: full lightness, no colour.
+			ColorCieLab white = new ColorRgb(1f, 1f, 1f).ToColorCieLab();
+			Assert.AreEqual(100f, white.L, 1e-3f);
+			Assert.AreEqual(0f, white.A, 0.1f);
+			Assert.AreEqual(0f, white.B, 0.1f);
 		}
 		
 		/// <summary>
@@ -94,6 +99,11 @@ namespace Fenlefen.Utilities.Colors.Tests
 						Assert.IsTrue(MathFunctions.ApproxEquals(a.Green, c.Green, 1e-6f), "Green " + a.Green + ", " + c.Green);
 						Assert.IsTrue(MathFunctions.ApproxEquals(a.Blue, c.Blue, 1e-6f), "Blue " + a.Blue + ", " + c.Blue);
 					}
+			// A hue of -360 is red, as 0 is.
+			ColorHsb red = new ColorHsb(-360, 1, 1);
+			Assert.AreEqual(0f, red.Hue);
+			ColorRgb rgb = red.ToColorRgb();
+			Assert.AreEqual(new[] { 1f, 0f, 0f }, new[] { rgb.Red, rgb.Green, rgb.Blue });
 		}
 	}
 }
