@@ -190,9 +190,9 @@ public partial class ViewerForm : Form
             try {
                 SaveScreenshot(fileName, recordFormat);
                 }
-            catch (IOException e) {
-                // A failed save stops playback only at the next tick, because StopAnimation just
-                // clears the flag.
+            catch (Exception e) {
+                // The imaging library raises more than IOException. A failed save stops playback
+                // only at the next tick, because StopAnimation just clears the flag.
                 StopAnimation();
                 MessageBox.Show("Unable to save screenshot '" + fileName + "':" +
                     "\n\n" + e);
@@ -421,8 +421,12 @@ public partial class ViewerForm : Form
     //
     void SaveScreenshot(String fileName, ImageFormat format) {
         Bitmap bitmap = openGLControl.CopyColorBuffer();
-        bitmap.Save(fileName, format);
-        bitmap.Dispose();
+        try {
+            bitmap.Save(fileName, format);
+            }
+        finally {
+            bitmap.Dispose();
+            }
         }
 
     //
@@ -677,7 +681,7 @@ public partial class ViewerForm : Form
                 SaveScreenshot(dialog.FileName, format);
                 toolStripStatusLabel.Text = "Screenshot saved";
                 }
-            catch (IOException e2) {
+            catch (Exception e2) {
                 MessageBox.Show("Unable to save screenshot:" +
                     "\n\n" + e2);
                 }
@@ -849,6 +853,12 @@ public partial class ViewerForm : Form
         // The loader reports from another thread, so the handler re-posts itself to the UI thread
         // before touching the scene or the OpenGL control.
         if (!openGLControl.InvokeRequired) {
+            if (sceneLoader.Scene == null) {
+                toolStripProgressBar.Visible = false;
+                toolStripStatusLabel.Text = "Scene loading failed";
+                MessageBox.Show("Unable to load scene:\n\n" + sceneLoader.Error);
+                return;
+                }
             scene = sceneLoader.Scene;
             LoadedScene();
             }

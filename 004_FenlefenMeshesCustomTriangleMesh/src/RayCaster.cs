@@ -207,12 +207,12 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                     new Vector4F(point.X, point.Y, point.Z, 1);
 
             // This divides by the camera-space Z, so points with Z = 0 give infinities. The
-            // negation flips the sign because visible Z is negative. The offset uses width * 0.5,
-            // whereas ImagePlaneToCameraSpace uses (width - 1).
+            // negation flips the sign because visible Z is negative. The offset is (width - 1) * 0.5,
+            // as in ImagePlaneToCameraSpace.
             float x = -cameraPoint.X * near * (width - 1) /
-                    (cameraPoint.Z * xBorderLength) + width * 0.5f;
+                    (cameraPoint.Z * xBorderLength) + (width - 1) * 0.5f;
             float y = -cameraPoint.Y * near * (height - 1) /
-                    (cameraPoint.Z * yBorderLength) + height * 0.5f;
+                    (cameraPoint.Z * yBorderLength) + (height - 1) * 0.5f;
 
             return new Vector2F(x, y);
         }
@@ -573,7 +573,8 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                     distance = Math.Min(t1, t2);
                 }
                 else if (t1 > 0 && t2 <= 0) {
-                    distance = t1;
+                    // The origin is inside the sphere, so any triangle in it may be hit at once.
+                    distance = 0;
                 }
                 else if (t1 <= 0 && t2 > 0) {
                     distance = t1;
@@ -626,10 +627,11 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             float minDist = (a - ray.Origin).GetLengthSquared();
             minDist = Math.Min(minDist, (b - ray.Origin).GetLengthSquared());
             minDist = Math.Min(minDist, (c - ray.Origin).GetLengthSquared());
-            // This rejects a triangle when all of its vertices are farther away than maxDistance.
-            // That is only a heuristic, because a large triangle can pass close to the ray while
-            // its vertices are far.
-            if (minDist > maxDistance * maxDistance) {
+            // Every point of the triangle lies within its longest edge of the nearest vertex, so
+            // the triangle is rejected only when even that leaves it beyond maxDistance.
+            float longestEdge = (float)Math.Sqrt(Math.Max((a - b).GetLengthSquared(),
+                    Math.Max((b - c).GetLengthSquared(), (c - a).GetLengthSquared())));
+            if ((float)Math.Sqrt(minDist) - longestEdge > maxDistance) {
                 return false;
             }
             

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 using System.Xml.XPath;
@@ -567,7 +568,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             // Numbers are written with the current culture's ToString, and ParseXmlColor and
             // ParseXmlTransform read them back with ValueAsDouble, which expects XML number
             // format. A culture that uses a comma as the decimal separator would not round-trip.
-            xmlWriter.WriteElementString("FrameRate", frameRate.ToString());
+            xmlWriter.WriteElementString("FrameRate", frameRate.ToString(CultureInfo.InvariantCulture));
             WriteKeyFrames(xmlWriter);
             xmlWriter.WriteEndElement(); // animation
 
@@ -667,7 +668,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                 foundNextKeyFrame = !float.IsPositiveInfinity(time);
                 if (foundNextKeyFrame) {
                     xmlWriter.WriteStartElement("KeyFrame");
-                    xmlWriter.WriteElementString("Time", time.ToString());
+                    xmlWriter.WriteElementString("Time", time.ToString(CultureInfo.InvariantCulture));
 
                     // The exact float comparison matches because the time was taken from this same
                     // spline's GetTime value in this pass. It is never a computed value.
@@ -809,9 +810,9 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         /// </summary>
         private static void WriteXmlColor(XmlTextWriter xmlWriter, ColorRgb c) {
             xmlWriter.WriteStartElement("Color");
-            xmlWriter.WriteElementString("Red", c.Red.ToString());
-            xmlWriter.WriteElementString("Green", c.Green.ToString());
-            xmlWriter.WriteElementString("Blue", c.Blue.ToString());
+            xmlWriter.WriteElementString("Red", c.Red.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteElementString("Green", c.Green.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteElementString("Blue", c.Blue.ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
         }
 
@@ -821,9 +822,9 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         private static void WriteXmlRotate(XmlTextWriter xmlWriter, Rotation r) {
             xmlWriter.WriteStartElement("Rotate");
             xmlWriter.WriteElementString("Order", r.Order.ToString());
-            xmlWriter.WriteElementString("X", r.X.ToString());
-            xmlWriter.WriteElementString("Y", r.Y.ToString());
-            xmlWriter.WriteElementString("Z", r.Z.ToString());
+            xmlWriter.WriteElementString("X", r.X.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteElementString("Y", r.Y.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteElementString("Z", r.Z.ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
         }
 
@@ -832,9 +833,9 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         /// </summary>
         private static void WriteXmlScale(XmlTextWriter xmlWriter, Vector3F s) {
             xmlWriter.WriteStartElement("Scale");
-            xmlWriter.WriteElementString("X", s.X.ToString());
-            xmlWriter.WriteElementString("Y", s.Y.ToString());
-            xmlWriter.WriteElementString("Z", s.Z.ToString());
+            xmlWriter.WriteElementString("X", s.X.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteElementString("Y", s.Y.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteElementString("Z", s.Z.ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
         }
 
@@ -854,9 +855,9 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         /// </summary>
         private static void WriteXmlTranslate(XmlTextWriter xmlWriter, Vector3F t) {
             xmlWriter.WriteStartElement("Translate");
-            xmlWriter.WriteElementString("X", t.X.ToString());
-            xmlWriter.WriteElementString("Y", t.Y.ToString());
-            xmlWriter.WriteElementString("Z", t.Z.ToString());
+            xmlWriter.WriteElementString("X", t.X.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteElementString("Y", t.Y.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteElementString("Z", t.Z.ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
         }
         #endregion Private methods

@@ -15,13 +15,15 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
         private string file = null;
         private Scene scene = null;
         private Thread loaderThread = null;
+        private Exception error = null;
 
         #endregion
 
         #region Public members
 
         /// <summary>
-        /// Raised when scene load is complete, this event is raised on the loader thread.
+        /// Raised when scene load is complete or has failed (then Scene is null and Error tells why),
+        /// this event is raised on the loader thread.
         /// Use <see cref="SceneLoader.IsAlive"/> to find out when the loading process is finished. 
         /// </summary>
         public event EventHandler SceneLoaded
@@ -52,6 +54,14 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
         }
 
         /// <summary>
+        /// Gets why the last load failed, or null.
+        /// </summary>
+        public Exception Error
+        {
+            get { return error; }
+        }
+
+        /// <summary>
         /// Aborts asynchronous loading.
         /// </summary>
         public void Abort()
@@ -69,6 +79,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
         public void Load(string fileName)
         {
             file = fileName;
+            error = null;
 
             // A new thread is created on every call; the previous one is not stopped here.
             loaderThread = new Thread(new ThreadStart(Run));
@@ -90,11 +101,6 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
             {
                 // Load the scene in the model world coordinates.
                 scene = Scene.FromXmlFile(file);
-                
-                // Raise the event.
-                EventHandler handler = h;
-                if (handler != null)
-                    handler(this, EventArgs.Empty);
             }
             catch (ThreadAbortException)
             {
@@ -102,10 +108,23 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
                 // end of this catch block, so an aborted load ends quietly instead of propagating.
                 Thread.ResetAbort();
                 // Clearing the field means an aborted load leaves Scene null rather than holding a
-                // scene loaded earlier.
-                scene = null;
+                // scene loaded earlier, unless a newer Load already runs on another thread.
+                if (loaderThread == Thread.CurrentThread)
+                    scene = null;
                 return;
             }
+            catch (Exception e)
+            {
+                // A file that cannot be read or parsed is reported through SceneLoaded, with
+                // Scene null and the cause in Error.
+                scene = null;
+                error = e;
+            }
+
+            // Raise the event.
+            EventHandler handler = h;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
         }
 
         #endregion

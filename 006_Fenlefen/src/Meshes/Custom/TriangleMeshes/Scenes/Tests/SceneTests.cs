@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
+using System.Xml;
 using NUnit.Framework;
 using Sharp3D.Math.Core;
 using Sharp3D.Math.Geometry3D;
@@ -52,6 +54,37 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes.Tests
 			scene.SetTime(2);
 			Assert.AreEqual(2f, scene.Elements[1].Transform.Translation.Y, 1e-4f, "Element moved.");
 			Assert.AreEqual(0f, scene.Elements[0].Transform.Translation.Y, "Static element.");
+
+			// A file that is no scene is reported through the same event, with the cause.
+			loaded.Reset();
+			string broken = Path.Combine(Path.GetTempPath(), "FenlefenSceneTests.broken.scene.xml");
+			File.WriteAllText(broken, "<Scene>");
+			loader.Load(broken);
+			Assert.IsTrue(loaded.WaitOne(30000), "SceneLoaded not raised for a broken file.");
+			Assert.IsNull(loader.Scene);
+			Assert.IsInstanceOf<XmlException>(loader.Error);
+		}
+
+		[Test()]
+		public void SavedSceneLoadsAgainWhateverTheCulture()
+		{
+			Scene scene = Scene.FromXmlFile(WriteScene());
+			scene.Camera.Position = new Vector3F(0, 0.5f, 6);
+			string file = Path.Combine(Path.GetTempPath(), "FenlefenSceneTests.saved.scene.xml");
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			// German writes 0.5 as 0,5.
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				scene.Save(File.Create(file));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Scene again = Scene.FromXmlFile(file);
+			Assert.AreEqual(0.5f, again.Camera.Position.Y);
+			Assert.AreEqual(2, again.Elements.Count);
 		}
 
 		[Test()]
@@ -71,6 +104,17 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes.Tests
 			Vector2F pixel = caster.ProjectToImagePlane(new Vector3F(3, 0, 0));
 			e = caster.FirstIntersection(caster.CameraToImagePlaneRay(pixel.X, pixel.Y), out distance);
 			Assert.AreSame(scene.Elements[1], e, "Element under the tetrahedron's pixel.");
+
+			// Two separate triangles: the far one comes first, and the near one is so large that
+			// the camera stands inside its bounding sphere and far from its corners.
+			string mesh = Path.Combine(Path.GetTempPath(), "FenlefenSceneTests.obj");
+			File.WriteAllText(mesh, "v -1 -1 -3\nv 1 -1 -3\nv 0 1 -3\nv -10 -10 -1\nv 10 -10 -1\nv 0 10 -1\nf 1 2 3\nf 4 5 6\n");
+			string file = Path.Combine(Path.GetTempPath(), "FenlefenSceneTests.near.scene.xml");
+			File.WriteAllText(file, "<Scene><Mesh>" + mesh + "</Mesh><Element/></Scene>");
+			caster = new RayCaster(Scene.FromXmlFile(file), 101, 101, 60, 0.1f, 100);
+			caster.UpdateAll();
+			caster.FirstIntersection(caster.CameraToImagePlaneRay(50, 50), out distance);
+			Assert.AreEqual(1f, distance, 1e-4f, "Depth of the near triangle.");
 		}
 	}
 }
