@@ -80,21 +80,23 @@ namespace Fenlefen.Matlab
         /// disposing or finalizing the engine.</param>
         protected virtual void Dispose(bool disposing)
         {
-            // The guard makes repeated Dispose calls, and a later finalizer run, do nothing.
+            // The guard makes repeated Dispose calls, and a later finalizer run, close the engine
+            // only once.
             if (this.Connected)
             {
                 // The engine is closed before its output buffer is freed, so it is never left
                 // pointing at released memory.
                 NativeMethods.engClose(this.enginePtr);
                 this.enginePtr = IntPtr.Zero;
-
-                Marshal.FreeHGlobal(this.bufferPtr);
-                this.bufferPtr = IntPtr.Zero;
-
-                // Keeps this object reachable until the native calls return, so the finalizer
-                // cannot run in the middle of them.
-                GC.KeepAlive(this);
             }
+
+            // Freed also when the engine never opened; FreeHGlobal ignores a zero pointer.
+            Marshal.FreeHGlobal(this.bufferPtr);
+            this.bufferPtr = IntPtr.Zero;
+
+            // Keeps this object reachable until the native calls return, so the finalizer
+            // cannot run in the middle of them.
+            GC.KeepAlive(this);
         }
 
         /// <summary>
@@ -129,6 +131,8 @@ namespace Fenlefen.Matlab
                     }
 
                     this.bufferSize = value;
+                    // The new buffer holds nothing the engine wrote yet.
+                    this.bufferEmpty = true;
 
                     if (this.bufferSize > 0)
                     {
@@ -177,8 +181,8 @@ namespace Fenlefen.Matlab
                 }
                 else
                 {
-                    // Reads up to the first null byte. If BufferSize was set to zero after an
-                    // Evaluate, bufferPtr is zero and this returns null.
+                    // Reads up to the first null byte. With a BufferSize of zero, bufferPtr is
+                    // zero and this returns null.
                     return Marshal.PtrToStringAnsi(this.bufferPtr);
                 }
             }

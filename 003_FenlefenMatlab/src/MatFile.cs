@@ -288,8 +288,9 @@ namespace Fenlefen.Matlab
             // count is filled by matGetDir and sizes the result array.
             IntPtr names = NativeMethods.matGetDir(this.matFilePtr, out count);
 
-            // A null block is treated as failure whatever count says.
-            if (names == IntPtr.Zero)
+            // A null block with a count of zero is a file without variables; otherwise it is a
+            // failure.
+            if (names == IntPtr.Zero && count != 0)
             {
                 throw new MatlabUnspecifiedException();
             }

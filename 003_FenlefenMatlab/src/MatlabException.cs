@@ -187,10 +187,10 @@ namespace Fenlefen.Matlab
     /// Indicates that the attempt to put a variable into MATLAB failed.
     /// </summary>
     [Serializable]
-    public class MatlabPutVariableFailedException : Exception
+    public class MatlabPutVariableFailedException : MatlabException
     {
         /// <summary>
-        /// Derives from Exception directly, so a handler for MatlabException does not catch it.
+        /// Thrown when the engine or a MAT file refuses a variable.
         /// </summary>
         public MatlabPutVariableFailedException()
         {

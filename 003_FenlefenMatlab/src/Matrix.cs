@@ -200,6 +200,11 @@ namespace Fenlefen.Matlab
 
             set
             {
+                if (this.mxPtr == IntPtr.Zero)
+                {
+                    throw new ObjectDisposedException(null, "Cannot access a disposed matrix.");
+                }
+
                 if (index < 0 || index >= this.Rows * this.Cols)
                 {
                     throw new ArgumentOutOfRangeException("index");
@@ -240,6 +245,11 @@ namespace Fenlefen.Matlab
 
             set
             {
+                if (this.mxPtr == IntPtr.Zero)
+                {
+                    throw new ObjectDisposedException(null, "Cannot access a disposed matrix.");
+                }
+
                 if (row < 0 || col < 0 || row >= this.Rows || col >= this.Cols)
                 {
                     throw new ArgumentOutOfRangeException();

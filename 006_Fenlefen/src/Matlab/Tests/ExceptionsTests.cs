@@ -69,6 +69,8 @@ namespace Fenlefen.Matlab.Tests
 		public void SetUnnamedMatrix()
 		{
 			Matrix m = new Matrix(2, 2);
+			// A handler for the library's base exception catches it too.
+			Assert.Catch<MatlabException>(delegate { e.SetMatrix("", m); });
 			e.SetMatrix("", m);
 		}
 		

@@ -49,6 +49,15 @@ namespace Fenlefen.Matlab.Tests
         }
 
         [Test]
+        public void SetAfterDispose()
+        {
+            Matrix d = new Matrix(2, 2);
+            d.Dispose();
+            Assert.Throws<ObjectDisposedException>(delegate { d[0] = 1; });
+            Assert.Throws<ObjectDisposedException>(delegate { d[0, 1] = 1; });
+        }
+
+        [Test]
         public void CreateEmptyInit()
         {
             // A fresh matrix must read as all zeros without being written. A square 2x2 counts
@@ -329,6 +338,7 @@ namespace Fenlefen.Matlab.Tests
             Matrix m = Matrix.FromArray(new double[0]);
             Assert.AreEqual(0, m.Rows);
             Assert.AreEqual(0, m.Cols);
+            m.Dispose();
 
             // An empty array with an explicit column count keeps that count, giving 0 rows by 1
             // column.
@@ -336,24 +346,28 @@ namespace Fenlefen.Matlab.Tests
             Assert.AreEqual(0, m.Rows);
             Assert.AreEqual(1, m.Cols);
 
+            m.Dispose();
             m = Matrix.FromJaggedArray(new double[0][]);
             Assert.AreEqual(0, m.Rows);
             Assert.AreEqual(0, m.Cols);
+            m.Dispose();
             m = Matrix.FromJaggedArray(new double[1][] { new double[0] });
             Assert.AreEqual(1, m.Rows);
             Assert.AreEqual(0, m.Cols);
 
-            // The matrices below are reassigned without being disposed.
+            m.Dispose();
             m = Matrix.FromMultiArray(new double[0, 0]);
             Assert.AreEqual(0, m.Rows);
             Assert.AreEqual(0, m.Cols);
+            m.Dispose();
             m = Matrix.FromMultiArray(new double[0, 1]);
             Assert.AreEqual(0, m.Rows);
             Assert.AreEqual(1, m.Cols);
+            m.Dispose();
             m = Matrix.FromMultiArray(new double[1, 0]);
             Assert.AreEqual(1, m.Rows);
             Assert.AreEqual(0, m.Cols);
-
+            m.Dispose();
         }
         [Test]
         public void ToArrayRowMajor()
