@@ -81,8 +81,16 @@ namespace Fenlefen.OpenGL
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureHandle);
 
             // This goes through LoadTexture(Bitmap), so it uses its defaults: alpha channel, no
-            // mipmaps, repeat wrapping.
-            LoadTexture(fileName);
+            // mipmaps, repeat wrapping. A file that cannot be loaded leaves no texture behind.
+            try
+            {
+                LoadTexture(fileName);
+            }
+            catch
+            {
+                Gl.glDeleteTextures(1, ref textureHandle);
+                throw;
+            }
 
             Gl.glPixelStorei(Gl.GL_UNPACK_ALIGNMENT, 1);
 
@@ -124,7 +132,15 @@ namespace Fenlefen.OpenGL
             Gl.glGenTextures(1, out textureHandle);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureHandle);
 
-            LoadTexture(fileName, hasAlpha, generateMipmaps, wrapRepeat);
+            try
+            {
+                LoadTexture(fileName, hasAlpha, generateMipmaps, wrapRepeat);
+            }
+            catch
+            {
+                Gl.glDeleteTextures(1, ref textureHandle);
+                throw;
+            }
 
             return textureHandle;
         }
@@ -178,11 +194,10 @@ namespace Fenlefen.OpenGL
         public static void LoadTexture(String fileName)
         {
             // OpenGL copies the pixels during the upload, so the bitmap is not needed afterwards.
-            Bitmap bitVersion = new Bitmap(fileName);
-
-            LoadTexture(bitVersion);
-
-            bitVersion.Dispose();
+            using (Bitmap bitVersion = new Bitmap(fileName))
+            {
+                LoadTexture(bitVersion);
+            }
         }
 
 
@@ -211,11 +226,10 @@ namespace Fenlefen.OpenGL
         /// <param name="wrapRepeat">Should wrap mode be repeat (true) or clamp (false)?</param>
         public static void LoadTexture(String fileName, bool hasAlpha, bool generateMipmaps, bool wrapRepeat)
         {
-            Bitmap bitVersion = new Bitmap(fileName);
-
-            LoadTexture(bitVersion, hasAlpha, generateMipmaps, wrapRepeat);
-
-            bitVersion.Dispose();
+            using (Bitmap bitVersion = new Bitmap(fileName))
+            {
+                LoadTexture(bitVersion, hasAlpha, generateMipmaps, wrapRepeat);
+            }
         }
 
 

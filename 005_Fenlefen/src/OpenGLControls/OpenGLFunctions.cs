@@ -49,7 +49,16 @@ namespace Fenlefen.OpenGLControls
 			int texture;
 			Gl.glGenTextures(1, out texture);
 			Gl.glBindTexture(Gl.GL_TEXTURE_2D, texture);
-			LoadTexture(fileName);
+			try
+			{
+				LoadTexture(fileName);
+			}
+			catch
+			{
+				// A file that cannot be loaded leaves no texture behind.
+				Gl.glDeleteTextures(1, ref texture);
+				throw;
+			}
 			Gl.glPixelStorei(Gl.GL_UNPACK_ALIGNMENT, 1);
 			return texture;
 		}
@@ -71,7 +80,15 @@ namespace Fenlefen.OpenGLControls
 			int texture;
 			Gl.glGenTextures(1, out texture);
 			Gl.glBindTexture(Gl.GL_TEXTURE_2D, texture);
-			LoadTexture(fileName, hasAlpha, generateMipmaps, wrapRepeat);
+			try
+			{
+				LoadTexture(fileName, hasAlpha, generateMipmaps, wrapRepeat);
+			}
+			catch
+			{
+				Gl.glDeleteTextures(1, ref texture);
+				throw;
+			}
 			return texture;
 		}
 
@@ -98,9 +115,8 @@ namespace Fenlefen.OpenGLControls
 
 		public static void LoadTexture(string fileName)
 		{
-			Bitmap texture = new Bitmap(fileName);
-			LoadTexture(texture);
-			texture.Dispose();
+			using (Bitmap texture = new Bitmap(fileName))
+				LoadTexture(texture);
 		}
 
 		public static void LoadTexture(Bitmap texture)
@@ -110,9 +126,8 @@ namespace Fenlefen.OpenGLControls
 
 		public static void LoadTexture(string fileName, bool hasAlpha, bool generateMipmaps, bool wrapRepeat)
 		{
-			Bitmap texture = new Bitmap(fileName);
-			LoadTexture(texture, hasAlpha, generateMipmaps, wrapRepeat);
-			texture.Dispose();
+			using (Bitmap texture = new Bitmap(fileName))
+				LoadTexture(texture, hasAlpha, generateMipmaps, wrapRepeat);
 		}
 
 		public static void LoadTexture(Bitmap texture, bool hasAlpha, bool generateMipmaps, bool wrapRepeat)
