@@ -1092,15 +1092,19 @@ namespace Fenlefen.Applications.MeshViewer
             System.Drawing.Bitmap image = openGLControl.CopyColorBuffer();
             try
             {
-                // Only IOException is caught and reported. The bitmap is disposed afterwards.
+                // Any failure of the save is reported; the imaging library raises more than
+                // IOException. The bitmap is disposed afterwards either way.
                 image.Save(fileName, format);
                 toolStripStatusLabel1.Text = "Screenshot saved";
             }
-            catch (System.IO.IOException e)
+            catch (Exception e)
             {
                 MessageBox.Show("Unable to save screenshot:\n\n" + e);
             }
-            image.Dispose();
+            finally
+            {
+                image.Dispose();
+            }
         }
 
         /// <summary>

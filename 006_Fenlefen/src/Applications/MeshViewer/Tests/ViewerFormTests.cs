@@ -114,6 +114,10 @@ namespace Fenlefen.Applications.MeshViewer.Tests
 					Assert.IsTrue(i == 1 || shown.SequenceEqual(Pixels(saved)), formats[i].ToString());
 				}
 			}
+			// What the dialog leads to with a folder that does not exist: the failure is shown.
+			object[] missing = { Path.Combine(Path.GetTempPath(), "NoSuchFolder", "Shot.png"), ImageFormat.Png };
+			StringAssert.StartsWith("Unable to save screenshot:",
+				Message(() => typeof(ViewerForm).GetMethod("SaveScreenshot", Private).Invoke(form, missing)));
 		}
 
 		[Test]
