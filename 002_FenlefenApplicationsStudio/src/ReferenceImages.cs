@@ -182,7 +182,7 @@ namespace Fenlefen.Applications.Studio
                 direction[0, y] = direction[1, y];
                 direction[width - 1, y] = direction[width - 2, y];
             }
-            for (int x = 1; x < width; x++)
+            for (int x = 0; x < width; x++)
             {
                 direction[x, 0] = direction[x, 1];
                 direction[x, height - 1] = direction[x, height - 2];

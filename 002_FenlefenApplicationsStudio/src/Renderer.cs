@@ -43,9 +43,19 @@ namespace Fenlefen.Applications.Studio
 			// construction.
 			this.scene = scene;
 
-			InitializeDisplayLists();
-			InitializeTextures();
-			InitializeLights();
+			try
+			{
+				InitializeDisplayLists();
+				InitializeTextures();
+				InitializeLights();
+			}
+			catch
+			{
+				// Nobody else can dispose a renderer that failed here, and its finalizer would
+				// end the process.
+				Dispose();
+				throw;
+			}
 		}
 
 		/// <summary>

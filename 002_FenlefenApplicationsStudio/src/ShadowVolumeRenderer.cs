@@ -35,8 +35,18 @@ namespace Fenlefen.Applications.Studio
 		// ----- construction
 		public ShadowVolumeRenderer(Scene scene) : base(scene)
 		{
-			InitializeCg();
-			InitializeDisplayLists();
+			try
+			{
+				InitializeCg();
+				InitializeDisplayLists();
+			}
+			catch
+			{
+				// Nobody else can dispose a renderer that failed here, and its finalizer would
+				// end the process.
+				Dispose();
+				throw;
+			}
 		}
 
 		// ----- destruction

@@ -30,7 +30,17 @@ namespace Fenlefen.Applications.Studio
 		// ----- construction
 		public ToonRenderer(Scene scene) : base(scene)
 		{
-			InitializeCg();
+			try
+			{
+				InitializeCg();
+			}
+			catch
+			{
+				// Nobody else can dispose a renderer that failed here, and its finalizer would
+				// end the process.
+				Dispose();
+				throw;
+			}
 		}
 
 		// ----- destruction

@@ -19,9 +19,17 @@ namespace Fenlefen.Applications.Studio.Renderers
 		/// <param name="scene">The scene to be rendered.</param>
 		protected CgRenderer(Scene scene) : base(scene)
 		{
-			// Runs after the base constructor, so a Cg failure here leaves the base's lists and
-			// textures already allocated.
-			InitializeCg();
+			// Runs after the base constructor, so a Cg failure here must free the base's lists and
+			// textures too.
+			try
+			{
+				InitializeCg();
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
 		}
 
 		/// <summary>

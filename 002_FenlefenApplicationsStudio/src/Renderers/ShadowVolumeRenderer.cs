@@ -42,12 +42,12 @@ namespace Fenlefen.Applications.Studio.Renderers
         {
             // Shaders come first, though the display lists do not use them; both must exist before
             // any rendering call.
-            InitializeShaders();
             try
             {
+                InitializeShaders();
                 InitializeDisplayLists();
             }
-            catch (NullReferenceException)
+            catch
             {
                 // Nobody else can dispose a renderer that failed here, and its finalizer would
                 // end the process.

@@ -21,7 +21,17 @@ namespace Fenlefen.Applications.Studio.Renderers
         public ToonRenderer(Scene scene)
             : base(scene)
         {
-            InitializeShaders();
+            try
+            {
+                InitializeShaders();
+            }
+            catch
+            {
+                // Nobody else can dispose a renderer that failed here, and its finalizer would
+                // end the process.
+                Dispose();
+                throw;
+            }
         }
 
         private void InitializeShaders()

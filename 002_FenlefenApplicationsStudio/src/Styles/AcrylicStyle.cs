@@ -68,15 +68,18 @@ namespace Fenlefen.Applications.Studio.Styles
             Assembly currentAssembly = Assembly.GetExecutingAssembly();
             using (System.IO.Stream strokeTextureStream = currentAssembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Textures.Stroke.png"))
             {
-                textureName = OpenGL.OpenGLFunctions.CreateTexture(new Bitmap(strokeTextureStream), true, false, false);
+                using (Bitmap bitmap = new Bitmap(strokeTextureStream))
+                    textureName = OpenGL.OpenGLFunctions.CreateTexture(bitmap, true, false, false);
             }
             using (System.IO.Stream strokeTextureStream = currentAssembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Textures.StrokeShort.png"))
             {
-                shortTextureName = OpenGL.OpenGLFunctions.CreateTexture(new Bitmap(strokeTextureStream), true, false, false);
+                using (Bitmap bitmap = new Bitmap(strokeTextureStream))
+                    shortTextureName = OpenGL.OpenGLFunctions.CreateTexture(bitmap, true, false, false);
             }
             using (System.IO.Stream strokeTextureStream = currentAssembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Textures.StrokeDetail.png"))
             {
-                detailTextureName = OpenGL.OpenGLFunctions.CreateTexture(new Bitmap(strokeTextureStream), true, false, false);
+                using (Bitmap bitmap = new Bitmap(strokeTextureStream))
+                    detailTextureName = OpenGL.OpenGLFunctions.CreateTexture(bitmap, true, false, false);
             }
         }
 

@@ -247,8 +247,9 @@ namespace Fenlefen.Applications.Studio.Styles
                 foreach (TriMesh.Edge edge in mesh.Edges)
                 {
                     // A silhouette edge separates a front-facing and a back-facing face; edges
-                    // with both faces alike are skipped.
-                    if (frontFacing[edge.Face0] == frontFacing[edge.Face1])
+                    // with both faces alike, and boundary edges with only one face, are skipped.
+                    if (edge.Face0 == null || edge.Face1 == null ||
+                        frontFacing[edge.Face0] == frontFacing[edge.Face1])
                     {
                         continue;
                     }
@@ -764,8 +765,8 @@ namespace Fenlefen.Applications.Studio.Styles
         static bool FindIntersectionFromView(Vector3F a0, Vector3F a1, Vector3F b0, Vector3F b1, Vector3F c,
                                              out float tA, out float tB)
         {
-            // Threshold on squared lengths of the plane normals; the same value is then passed to
-            // ApproxEquals on the denominators.
+            // Threshold on squared lengths of the plane normals; the same value is then the
+            // tolerance for denominators near zero.
             const float zeroThresholdSquared = 4.7683716e-07f;
             
             // normal of plane (c,b0,b1)
@@ -782,7 +783,7 @@ namespace Fenlefen.Applications.Studio.Styles
             float denominator = n.X * (a1.X - a0.X) + n.Y * (a1.Y - a0.Y) + n.Z * (a1.Z - a0.Z);
             
             // is Segment(a0,a1) parallel to plane(c,b0,b1) or a0 is very close to a1?
-            if (MathFunctions.ApproxEquals(denominator, zeroThresholdSquared))
+            if (MathFunctions.ApproxEquals(denominator, 0f, zeroThresholdSquared))
             {
                 tA = float.NaN;
                 tB = float.NaN;
@@ -816,7 +817,7 @@ namespace Fenlefen.Applications.Studio.Styles
             denominator = n.X * (b1.X - b0.X) + n.Y * (b1.Y - b0.Y) + n.Z * (b1.Z - b0.Z);
             
             // is Segment(b0,b1) parallel to plane(c,a0,a1) or b0 is very close to b1?
-            if (MathFunctions.ApproxEquals(denominator, zeroThresholdSquared))
+            if (MathFunctions.ApproxEquals(denominator, 0f, zeroThresholdSquared))
             {
                 tA = float.NaN;
                 tB = float.NaN;

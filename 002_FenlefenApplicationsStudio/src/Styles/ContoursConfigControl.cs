@@ -92,6 +92,7 @@ namespace Fenlefen.Applications.Studio.Styles
             {
                 textureTextBox.Text = fileDialog.FileName;
             }
+            fileDialog.Dispose();
         }
     }
 }

@@ -100,8 +100,9 @@ namespace Fenlefen.Applications.Studio.Styles
 				{
 					Gl.glDeleteTextures(1, ref textureName);
 					// Reset so that Dispose and later reloads do not delete the name a second
-					// time.
+					// time, and so that turning the texture on again reloads the file.
 					textureName = -1;
+					textureFileName = null;
 				}
 				Gl.glColor3f(0, 0, 0);
 			}

@@ -56,9 +56,9 @@ namespace Fenlefen.Applications.Studio.Styles
 						// compared, so false marks an edge. A comparison is skipped at the image
 						// border, where that neighbour would be out of range.
 						boundary = (x >= width - 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x + 1, y)) &&
-						           (x <= 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x - 1, y)) &&
+						           (x < 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x - 1, y)) &&
 						           (y >= height - 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x, y + 1)) &&
-						           (y <= 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x, y - 1));
+						           (y < 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x, y - 1));
 					}
 					else {
 						boundary = true;

@@ -131,13 +131,14 @@ namespace Fenlefen.Applications.Studio.Styles
         private System.Windows.Forms.CheckBox exportCheckBox;
         
         /// <summary>
-        /// Runs when the control loads, so it replaces any FileName assigned before that, e.g. a
-        /// restored setting.
+        /// Runs when the control loads; a FileName assigned before that, e.g. a restored setting,
+        /// is kept.
         /// </summary>
         private void MatExportConfigControl_Load(object sender, EventArgs e)
         {
             // Default path is export.mat in the current working directory.
-            FileName = System.IO.Path.Combine(Environment.CurrentDirectory, "export.mat");
+            if (FileName == "")
+                FileName = System.IO.Path.Combine(Environment.CurrentDirectory, "export.mat");
         }
 
         private void chooseFileNameButton_Click(object sender, EventArgs e)
@@ -149,6 +150,7 @@ namespace Fenlefen.Applications.Studio.Styles
             if (saveDialog.ShowDialog() == DialogResult.OK) {
                 fileNameTextBox.Text = saveDialog.FileName;
             }
+            saveDialog.Dispose();
         }
     }
 }

@@ -35,11 +35,14 @@ namespace Fenlefen.Applications.Studio.Styles
 			// Create height textures
 			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
             using (System.IO.Stream stream = assembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Textures.StrokeHeight.png"))
-				heightTextureName = OpenGLFunctions.CreateTexture(new Bitmap(stream), true, false, false);
+			using (Bitmap bitmap = new Bitmap(stream))
+				heightTextureName = OpenGLFunctions.CreateTexture(bitmap, true, false, false);
 			using (System.IO.Stream stream = assembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Textures.StrokeShortHeight.png"))
-				heightShortTextureName = OpenGLFunctions.CreateTexture(new Bitmap(stream), true, false, false);
+			using (Bitmap bitmap = new Bitmap(stream))
+				heightShortTextureName = OpenGLFunctions.CreateTexture(bitmap, true, false, false);
 			using (System.IO.Stream stream = assembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Textures.StrokeDetailHeight.png"))
-				heightDetailTextureName = OpenGLFunctions.CreateTexture(new Bitmap(stream), true, false, false);
+			using (Bitmap bitmap = new Bitmap(stream))
+				heightDetailTextureName = OpenGLFunctions.CreateTexture(bitmap, true, false, false);
 		}
 
 		//**********************************************************************

@@ -257,10 +257,11 @@ namespace Fenlefen.Applications.Studio.Styles
             {
                 if (exteriorTextureName != -1)
                 {
-                    // Resetting to -1 keeps Dispose from deleting the texture again; the file name
-                    // is left as it is, which the -1 check above does not depend on.
+                    // Resetting to -1 keeps Dispose from deleting the texture again; clearing the
+                    // file name makes turning the texture on again reload the file.
                     Gl.glDeleteTextures(1, ref exteriorTextureName);
                     exteriorTextureName = -1;
+                    exteriorTextureFileName = null;
                 }
             }
 
@@ -284,6 +285,7 @@ namespace Fenlefen.Applications.Studio.Styles
                 {
                     Gl.glDeleteTextures(1, ref interiorTextureName);
                     interiorTextureName = -1;
+                    interiorTextureFileName = null;
                 }
             }
 

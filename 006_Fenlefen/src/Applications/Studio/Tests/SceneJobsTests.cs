@@ -72,6 +72,13 @@ namespace Fenlefen.Applications.Studio.Tests
 			Assert.AreEqual("Scene loading canceled", Status);
 			Pump(() => false, 1);
 			Assert.AreEqual("Scene loading canceled", Status);
+
+			// A file that is no scene: the failure is shown and the scene shown before stays.
+			string broken = Path.Combine(temp, "Broken.scene.xml");
+			File.WriteAllText(broken, "<Scene>");
+			Open(broken, false);
+			Assert.AreEqual(1, StylesTests.MessagesClosed(() => Pump(() => Status == "Scene loading failed", 10)));
+			Assert.AreEqual(3, ((Scene)Field(form, "scene")).Elements.Count);
 		}
 
 		[Test]
@@ -150,6 +157,15 @@ namespace Fenlefen.Applications.Studio.Tests
 				Assert.AreEqual(0, Difference(last, view.CopyColorBuffer()));
 				Assert.Greater(Difference(first, last), 0.5);
 			}
+
+			// Into a folder that does not exist, the failed save stops playback and is shown.
+			Set("recordFileName", Path.Combine(temp, "NoSuchFolder", "frame"));
+			Set("recordFrames", true);
+			Assert.AreEqual(1, StylesTests.MessagesClosed(() =>
+			{
+				typeof(ViewerForm).GetMethod("Animate", Private).Invoke(form, null);
+				Pump(() => !(bool)Field(form, "animationPlaying"), 10);
+			}));
 		}
 
 		[Test]
@@ -196,6 +212,15 @@ namespace Fenlefen.Applications.Studio.Tests
 			Assert.AreEqual("Mesh must be closed for shadow rendering.", Status);
 			Assert.IsTrue(((ToolStripMenuItem)Field(form, "defaultToolStripMenuItem")).Checked);
 			Assert.IsNotEmpty(Objects(view.CopyColorBuffer()));
+
+			// Contours of meshes taken by their edges, where the triangle's edges border one face
+			// only: black lines over the edges, on the black background.
+			string traits = Path.ChangeExtension(scene, "traits.xml");
+			File.WriteAllText(traits, File.ReadAllText(traits).Replace("Smooth", "Edge"));
+			Open(scene);
+			int shown = Objects(Shown(view, 0.3)).Count;
+			Click(form, "contoursToolStripMenuItem");
+			Assert.Less(Objects(Shown(view, 0.3)).Count, shown - 50);
 			// The renderer that failed must not throw from its finalizer.
 			GC.Collect();
 			GC.WaitForPendingFinalizers();

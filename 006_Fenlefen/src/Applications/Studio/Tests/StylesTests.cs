@@ -89,6 +89,37 @@ namespace Fenlefen.Applications.Studio.Tests
 		}
 
 		[Test]
+		public void ContourTexturesComeBackAfterTurningThemOff()
+		{
+			string checker = Path.GetFullPath(Path.Combine("Files", "Checker.png"));
+			Click(form, "contoursToolStripMenuItem");
+			Pump(() => false, 0.3);
+			ContoursConfigControl contours = (ContoursConfigControl)StyleControl;
+			contours.TextureFileName = checker;
+			TextureComesBack(use => contours.UseTexture = use);
+
+			Click(form, "segmentContoursToolStripMenuItem");
+			Pump(() => false, 0.3);
+			SegmentContoursConfigControl segmentContours = (SegmentContoursConfigControl)StyleControl;
+			segmentContours.ExteriorTextureFileName = segmentContours.InteriorTextureFileName = checker;
+			TextureComesBack(use => segmentContours.ExteriorUseTexture = segmentContours.InteriorUseTexture = use);
+		}
+
+		/// <summary>Turns the texture on, off and on again: the last image is the first.</summary>
+		void TextureComesBack(Action<bool> useTexture)
+		{
+			useTexture(true);
+			Redraw();
+			int[] textured = Pixels(Shown());
+			useTexture(false);
+			Redraw();
+			Assert.Greater(Differing(textured, Pixels(Shown())), 0.001);
+			useTexture(true);
+			Redraw();
+			Assert.Less(Differing(textured, Pixels(Shown())), 0.0001);
+		}
+
+		[Test]
 		public void MatExportWritesTheTenMatricesOnceWithTheSceneValues()
 		{
 			Click(form, "matExportToolStripMenuItem");
@@ -269,7 +300,7 @@ namespace Fenlefen.Applications.Studio.Tests
 		}
 
 		/// <summary>Runs an action, closing the message boxes it shows; returns how many.</summary>
-		static int MessagesClosed(Action action)
+		internal static int MessagesClosed(Action action)
 		{
 			int closed = 0;
 			using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
