@@ -472,12 +472,12 @@ namespace Fenlefen.Applications.MeshViewer
         {
             // Set when any edge lies on a boundary. The messages below treat that as the mesh not
             // being closed.
-            bool isClosed = false;
+            bool hasBoundary = false;
             foreach (TriMesh.Edge e in mesh.Edges)
             {
                 if (e.OnBoundary)
                 {
-                    isClosed = true;
+                    hasBoundary = true;
                     break;
                 }
             }
@@ -496,11 +496,11 @@ namespace Fenlefen.Applications.MeshViewer
 
             // Each loop stops at its first hit, so this only reports whether such elements exist,
             // not how many.
-            if (isClosed && hasOrphans)
+            if (hasBoundary && hasOrphans)
             {
                 MessageBox.Show("Mesh is not closed and has vertices with no neighbors.");
             }
-            else if (isClosed)
+            else if (hasBoundary)
             {
                 MessageBox.Show("Mesh is not closed.");
             }
@@ -564,35 +564,35 @@ namespace Fenlefen.Applications.MeshViewer
         {
             byte[, ,] colorTexture = new byte[height, width, 3];
 
-            for (int row = 0; row < width; row++)
+            for (int x = 0; x < width; x++)
             {
-                for (int col = 0; col < height; col++)
+                for (int y = 0; y < height; y++)
                 {
                     // gridScale is used as a bit mask, so it should be a power of two. The chosen
-                    // bit of the row and column index picks the cell. With 32, row 40 (bit set)
-                    // and col 10 (bit clear) differ, so that texel is white. Both clear gives red
+                    // bit of the x and y index picks the cell. With 32, x 40 (bit set)
+                    // and y 10 (bit clear) differ, so that texel is white. Both clear gives red
                     // and both set gives blue, making 32-texel squares in a repeating pattern.
-                    if (((row & gridScale) == 0) == ((col & gridScale) == 0))
+                    if (((x & gridScale) == 0) == ((y & gridScale) == 0))
                     {
-                        if ((row & gridScale) == 0)
+                        if ((x & gridScale) == 0)
                         {
-                            colorTexture[col, row, 0] = 255;
-                            colorTexture[col, row, 1] = 0;
-                            colorTexture[col, row, 2] = 0;
+                            colorTexture[y, x, 0] = 255;
+                            colorTexture[y, x, 1] = 0;
+                            colorTexture[y, x, 2] = 0;
                         }
                         else
                         {
-                            colorTexture[col, row, 0] = 0;
-                            colorTexture[col, row, 1] = 0;
-                            colorTexture[col, row, 2] = 255;
+                            colorTexture[y, x, 0] = 0;
+                            colorTexture[y, x, 1] = 0;
+                            colorTexture[y, x, 2] = 255;
                         }
 
                     }
                     else
                     {
-                        colorTexture[col, row, 0] = 255;
-                        colorTexture[col, row, 1] = 255;
-                        colorTexture[col, row, 2] = 255;
+                        colorTexture[y, x, 0] = 255;
+                        colorTexture[y, x, 1] = 255;
+                        colorTexture[y, x, 2] = 255;
                     }
                 }
             }
@@ -1446,8 +1446,7 @@ namespace Fenlefen.Applications.MeshViewer
             // that owns the context.
             if (openGLControl.InvokeRequired) // Loading from non-GUI thread
             {
-                EventHandler del = new EventHandler(meshLoader_MeshLoaded);
-                this.BeginInvoke(del, new object[] { sender, e });
+                this.BeginInvoke(new EventHandler(meshLoader_MeshLoaded), new object[] { sender, e });
             }
             else
             {
