@@ -335,12 +335,12 @@ namespace Fenlefen.Matlab
             // column.
             double[] temp = this.ToArray(false);
 
-            for (int col = 0, ptr = 0; col < this.cols; col++)
+            for (int col = 0, index = 0; col < this.cols; col++)
             {
                 for (int row = 0; row < this.rows; row++)
                 {
-                    result[row][col] = temp[ptr];
-                    ptr++;
+                    result[row][col] = temp[index];
+                    index++;
                 }
             }
 
@@ -360,16 +360,16 @@ namespace Fenlefen.Matlab
 
             double[,] result = new double[this.rows, this.cols];
 
-            // Same scatter as in ToJaggedArray: ptr walks column-major storage while row varies
+            // Same scatter as in ToJaggedArray: index walks column-major storage while row varies
             // fastest.
             double[] temp = this.ToArray(false);
 
-            for (int col = 0, ptr = 0; col < this.cols; col++)
+            for (int col = 0, index = 0; col < this.cols; col++)
             {
                 for (int row = 0; row < this.rows; row++)
                 {
-                    result[row, col] = temp[ptr];
-                    ptr++;
+                    result[row, col] = temp[index];
+                    index++;
                 }
             }
 
@@ -398,7 +398,7 @@ namespace Fenlefen.Matlab
                 throw new ObjectDisposedException(null, "Cannot access disposed matrix.");
             }
 
-            // Empty shapes return here, so n and m below are at least zero.
+            // Empty shapes return here, so lastRow and lastCol below are at least zero.
             if (this.rows == 0 || this.cols == 0)
             {
                 return "[]";
@@ -407,32 +407,32 @@ namespace Fenlefen.Matlab
             StringBuilder buffer = new StringBuilder();
             // The last column and last row are written without trailing separators. A 2x2 matrix
             // of 1, 2, 3, 4 prints as "[1 2; 3 4]".
-            int n = this.rows - 1;
-            int m = this.cols - 1;
+            int lastRow = this.rows - 1;
+            int lastCol = this.cols - 1;
 
             buffer.Append("[");
-            for (int row = 0; row < n; row++)
+            for (int row = 0; row < lastRow; row++)
             {
-                for (int col = 0; col < m; col++)
+                for (int col = 0; col < lastCol; col++)
                 {
                     buffer.Append(this[row, col]);
                     buffer.Append(" ");
                 }
 
-                buffer.Append(this[row, m]);
+                buffer.Append(this[row, lastCol]);
                 buffer.Append("; ");
             }
 
-            for (int col = 0; col < m; col++)
+            for (int col = 0; col < lastCol; col++)
             {
-                buffer.Append(this[n, col]);
+                buffer.Append(this[lastRow, col]);
                 buffer.Append(" ");
             }
 
             // Always true here, because empty shapes returned earlier.
-            if (n >= 0 && m >= 0)
+            if (lastRow >= 0 && lastCol >= 0)
             {
-                buffer.Append(this[n, m]);
+                buffer.Append(this[lastRow, lastCol]);
             }
 
             buffer.Append("]");
@@ -495,12 +495,12 @@ namespace Fenlefen.Matlab
             // ignored.
             double[] temp = new double[this.rows * this.cols];
 
-            for (int col = 0, ptr = 0; col < this.cols; col++)
+            for (int col = 0, index = 0; col < this.cols; col++)
             {
                 for (int row = 0; row < this.rows; row++)
                 {
-                    temp[ptr] = matrix[row][col];
-                    ptr++;
+                    temp[index] = matrix[row][col];
+                    index++;
                 }
             }
 
@@ -519,12 +519,12 @@ namespace Fenlefen.Matlab
             // same array.
             double[] temp = new double[matrix.Length];
 
-            for (int col = 0, ptr = 0; col < this.cols; col++)
+            for (int col = 0, index = 0; col < this.cols; col++)
             {
                 for (int row = 0; row < this.rows; row++)
                 {
-                    temp[ptr] = matrix[row, col];
-                    ptr++;
+                    temp[index] = matrix[row, col];
+                    index++;
                 }
             }
 
