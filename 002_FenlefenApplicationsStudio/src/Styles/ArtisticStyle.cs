@@ -171,7 +171,7 @@ namespace Fenlefen.Applications.Studio.Styles
         /// </summary>
         protected byte[][] GetHighlightColors()
         {
-            byte[] rgREds = new byte[] { 120, 240, 0, 180, 60 };
+            byte[] rgReds = new byte[] { 120, 240, 0, 180, 60 };
             byte[] rgBlues = new byte[] { 240, 0, 120, 180, 60 };
             byte[] rgGreens = new byte[] { 0, 240, 120, 60, 180 };
 
@@ -180,7 +180,7 @@ namespace Fenlefen.Applications.Studio.Styles
             temp[1] = new byte[] { 0, 255, 0 };
             temp[2] = new byte[] { 0, 0, 255 };
             int i = 3;
-            foreach (byte r in rgREds)
+            foreach (byte r in rgReds)
                 foreach (byte g in rgGreens)
                     foreach (byte b in rgBlues)
                         temp[i++] = new byte[] { r, g, b };

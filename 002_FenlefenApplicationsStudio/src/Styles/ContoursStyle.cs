@@ -61,7 +61,7 @@ namespace Fenlefen.Applications.Studio.Styles
 
 		//**********************************************************************
 
-		// Called by ComputeStyle() after rendering has finished and frame
+		// Called by Draw() after rendering has finished and frame
 		// buffer content has been copied into the reference image.
 		protected override void DrawStyle()
 		{
@@ -116,7 +116,7 @@ namespace Fenlefen.Applications.Studio.Styles
 				if (configControl.ReduceWidth)
 				{
 					// contour.Distance is squared, so its root is compared with the far plane.
-					float len = (float)MathFunctions.Sqrt(contour.Distance);
+					float len = MathFunctions.Sqrt(contour.Distance);
 					// Width shrinks linearly to zero at the far plane but is clamped to at least 1
 					// and at most the configured width.
 					width = Functions.ClampRange(width * (rayCaster.Far - len) / rayCaster.Far, 1, width);

@@ -50,20 +50,20 @@ namespace Fenlefen.Applications.Studio.Styles
 			if (color == null) color = new byte[height, width, 4];
 			for (int y = 0; y < height; ++y) {
 				for (int x = 0; x < width; ++x) {
-					bool boundary;
+					bool interior;
 					if (configControl.TraceBoundaries) {
 						// True only when the pixel's segment matches every neighbour that is
 						// compared, so false marks an edge. A comparison is skipped at the image
 						// border, where that neighbour would be out of range.
-						boundary = (x >= width - 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x + 1, y)) &&
+						interior = (x >= width - 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x + 1, y)) &&
 						           (x < 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x - 1, y)) &&
 						           (y >= height - 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x, y + 1)) &&
 						           (y < 1 || refImg.GetSegment(x, y) == refImg.GetSegment(x, y - 1));
 					}
 					else {
-						boundary = true;
+						interior = true;
 					}
-					if (!boundary) {
+					if (!interior) {
 						color[y, x, 0] = 255;
 						color[y, x, 1] = 255;
 						color[y, x, 2] = 255;

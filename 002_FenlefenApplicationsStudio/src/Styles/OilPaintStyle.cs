@@ -61,7 +61,7 @@ namespace Fenlefen.Applications.Studio.Styles
 
 		//**********************************************************************
 
-		// Called by ComputeStyle() after rendering has finished and frame
+		// Called by Draw() after rendering has finished and frame
 		// buffer content has been copied into the reference image.
 		protected override void DrawStyle()
 		{
@@ -131,21 +131,20 @@ namespace Fenlefen.Applications.Studio.Styles
 					n.Normalize();
 
 					// Compute the direction to the light.
-					Vector3F tangent = new Vector3F((float)(x - width / 2) / (float)height, (float)(y - height / 2) / (float)height, 0);
+					Vector3F pixelOffset = new Vector3F((float)(x - width / 2) / height, (float)(y - height / 2) / height, 0);
 					// The light position minus the pixel's offset from the image center gives the
 					// per-pixel light direction.
-					Vector3F surfaceNormal = light - tangent;
-					float tangentLen = surfaceNormal.GetLength();
-					surfaceNormal.Normalize();
-					Vector3F eyeDir = new Vector3F(-tangent.X, -tangent.Y, 1);
+					Vector3F lightDirection = light - pixelOffset;
+					lightDirection.Normalize();
+					Vector3F eyeDir = new Vector3F(-pixelOffset.X, -pixelOffset.Y, 1);
 					eyeDir.Normalize();
 
 					// Do the lighting calculation.
-					float diffuse = Math.Max(0, Vector3F.DotProduct(surfaceNormal, n));
+					float diffuse = Math.Max(0, Vector3F.DotProduct(lightDirection, n));
 					// Specular term with exponent 3, using the reflected light direction against
 					// the eye direction.
 					float refl = (float)Math.Pow(Math.Max(0, Vector3F.DotProduct(2 * n * Vector3F.DotProduct(n,
-						surfaceNormal) - surfaceNormal, eyeDir)), 3);
+						lightDirection) - lightDirection, eyeDir)), 3);
 
 					// Write the result into the color array.
 					for (int c = 0; c < 3; c++)

@@ -319,7 +319,7 @@ namespace Fenlefen.Applications.Studio.Styles
                             // the actual distance. Width shrinks linearly to zero at the far plane
                             // and is clamped between 1 and the set width. For example, a width of
                             // 4 at half of Far gives 2.
-                            float distance = (float) MathFunctions.Sqrt(distanceContour.Distance);
+                            float distance = MathFunctions.Sqrt(distanceContour.Distance);
                             width = Functions.ClampRange(width * (rayCaster.Far - distance) / rayCaster.Far, 1, width);
                         }
 
@@ -343,7 +343,7 @@ namespace Fenlefen.Applications.Studio.Styles
 
                         if (configControl.InteriorReduceWidth)
                         {
-                            float distance = (float) MathFunctions.Sqrt(distanceContour.Distance);
+                            float distance = MathFunctions.Sqrt(distanceContour.Distance);
                             width = Functions.ClampRange(width * (rayCaster.Far - distance) / rayCaster.Far, 1, width);
                         }
                         
@@ -371,10 +371,10 @@ namespace Fenlefen.Applications.Studio.Styles
         {
             // The point is rounded to the nearest pixel and clamped into the image, so points
             // off-screen are tested at the nearest edge pixel.
-            Point midPoint = new Point(Functions.ClampRange((int)(point.X + .5f), 0, width - 1),
+            Point pixel = new Point(Functions.ClampRange((int)(point.X + .5f), 0, width - 1),
                                        Functions.ClampRange((int)(point.Y + .5f), 0, height - 1));
 
-            int segment = refImg.GetSegment(midPoint.X, midPoint.Y);
+            int segment = refImg.GetSegment(pixel.X, pixel.Y);
 
             // Compares the segment at the point with a 3x3 grid at steps of 2 pixels, clamped at
             // the image edges. Any different segment counts as near a boundary.
@@ -382,7 +382,7 @@ namespace Fenlefen.Applications.Studio.Styles
             {
                 for (int y = -2; y <= 2; y += 2)
                 {
-                    if (refImg.GetSegment(Functions.ClampRange(midPoint.X + x, 0, width - 1), Functions.ClampRange(midPoint.Y + y, 0, height - 1)) != segment)
+                    if (refImg.GetSegment(Functions.ClampRange(pixel.X + x, 0, width - 1), Functions.ClampRange(pixel.Y + y, 0, height - 1)) != segment)
                     {
                         return true;
                     }

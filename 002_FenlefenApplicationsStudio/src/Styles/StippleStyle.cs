@@ -20,12 +20,12 @@ namespace Fenlefen.Applications.Studio.Styles
 		{
 			// Precompute one period of Perlin noise.
 			noise = new float[width, height];
-			float invWidthScale = 0.75f;
+			float noiseScale = 0.75f;
 			for (int y = 0; y < height; y++)
 			{
 				for (int x = 0; x < width; x++)
 				{
-					noise[x, y] += Noise.At(x * invWidthScale, y * invWidthScale, 0) * 0.5f + 0.5f;
+					noise[x, y] += Noise.At(x * noiseScale, y * noiseScale, 0) * 0.5f + 0.5f;
 				}
 			}
 		}
@@ -41,7 +41,7 @@ namespace Fenlefen.Applications.Studio.Styles
 		//**********************************************************************
 
 		/// <summary>
-		/// Called by ComputeStyle() after rendering has finished and frame
+		/// Called by Draw() after rendering has finished and frame
 		/// buffer content has been copied into the reference image.
 		/// </summary>
 		protected override void DrawStyle()

@@ -33,7 +33,7 @@ namespace Fenlefen.Applications.Studio.Styles
 		//**********************************************************************
 
 		/// <summary>
-		/// Called by ComputeStyle() after rendering has finished and frame
+		/// Called by Draw() after rendering has finished and frame
 		/// buffer content has been copied into the reference image.
 		/// </summary>
 		protected override void DrawStyle()
@@ -83,11 +83,11 @@ namespace Fenlefen.Applications.Studio.Styles
 
 					// Create a ring value based on the distance to the segment
 					// boundary.
-					float boundaryDist = refImg.GetSquaredBoundaryDistance(x, y);
-					float boundaryDia = (float)Math.Sqrt(boundaryDist);
+					float squaredBoundaryDistance = refImg.GetSquaredBoundaryDistance(x, y);
+					float boundaryDistance = (float)Math.Sqrt(squaredBoundaryDistance);
 					// Boundary term saturates at 0.2 once the pixel is 10 pixels from the
 					// boundary.
-					float boundaryScale = Math.Min(boundaryDia * 0.02f, 0.2f);
+					float boundaryScale = Math.Min(boundaryDistance * 0.02f, 0.2f);
 
 					// Select the average color of the region for tinting.
 					ColorRgb avgColor = averageColors[segment];
