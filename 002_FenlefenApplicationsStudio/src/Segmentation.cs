@@ -476,8 +476,7 @@ namespace Fenlefen.Applications.Studio
 			// Add nodes to the condensed graph.
 			for (int i = 0; i < nodeOfSegment.Length; i++)
 			{
-				Graph.Node newNode = condGraph.Nodes.Add();
-				nodeOfSegment[i] = newNode;
+				nodeOfSegment[i] = condGraph.Nodes.Add();
 			}
 
 			// Copy edges from the segmentation graph to the condensed graph.
@@ -524,7 +523,7 @@ namespace Fenlefen.Applications.Studio
 				return null;
 			}
 
-			int[] SegmentOfCondNode = new int[condGraph.Nodes.Count];
+			int[] segmentOfCondNode = new int[condGraph.Nodes.Count];
 
 			try
 			{
@@ -543,7 +542,7 @@ namespace Fenlefen.Applications.Studio
 				{
 					for (int i = 0; i < condGraph.Nodes.Count; i++)
 					{
-						SegmentOfCondNode[i] = (int)segments[i];
+						segmentOfCondNode[i] = (int)segments[i];
 					}
 				}
 				using (Matrix segmentCount = matlabEngine.GetMatrix("k"))
@@ -558,7 +557,7 @@ namespace Fenlefen.Applications.Studio
 				return null;
 			}
 
-			return SegmentOfCondNode;
+			return segmentOfCondNode;
 		}
 
 		/// <summary>

@@ -96,11 +96,11 @@ namespace Fenlefen.Applications.Studio
 			CgGl.cgGLSetOptimalOptions(vertexProfile);
 
 			// ----- Load the vertex shader from a resource.
-			Assembly asbly = Assembly.GetExecutingAssembly();
+			Assembly assembly = Assembly.GetExecutingAssembly();
 			string vertexShader;
 			// The shader is an embedded resource; a wrong name gives a null stream and the reader
 			// fails.
-			using (Stream cgStream = asbly.GetManifestResourceStream("Fenlefen.Applications.Studio.Shaders.ShadowVolumes.cg"))
+			using (Stream cgStream = assembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Shaders.ShadowVolumes.cg"))
 			{
 				using (StreamReader cgReader = new StreamReader(cgStream))
 				{
@@ -135,7 +135,7 @@ namespace Fenlefen.Applications.Studio
 			extrusionDisplayListsCount = scene.Meshes.Count;
 
 			// ~~~~~ Create extrusion display list.
-			int subIndex = extrusionDisplayListsBase;
+			int currentList = extrusionDisplayListsBase;
 			foreach (TriMesh m in scene.Meshes)
 			{
 				// ----- Initialize normals.
@@ -154,7 +154,7 @@ namespace Fenlefen.Applications.Studio
 					normals[f] = normals[f].GetUnit();
 				}
 				
-				Gl.glNewList(subIndex, Gl.GL_COMPILE);
+				Gl.glNewList(currentList, Gl.GL_COMPILE);
 
 				// ----- Cap front.
 				Gl.glBegin(Gl.GL_TRIANGLES);
@@ -163,8 +163,7 @@ namespace Fenlefen.Applications.Studio
 					foreach (TriMesh.Halfedge h in f.Halfedges)
 					{
 						TriMesh.Vertex v = h.ToVertex;
-						Vector3F normal = normals[f];
-						Gl.glNormal3f(normal.X, normals[f].Y, normals[f].Z);
+						Gl.glNormal3f(normals[f].X, normals[f].Y, normals[f].Z);
 						Gl.glVertex3f(v.Traits.Position.X, v.Traits.Position.Y, v.Traits.Position.Z);
 					}
 				}
@@ -200,7 +199,7 @@ namespace Fenlefen.Applications.Studio
 
 				Gl.glEndList();
 
-				subIndex++;
+				currentList++;
 			}
 		}
 		private void RenderExtrusionMeshes()
@@ -237,43 +236,36 @@ namespace Fenlefen.Applications.Studio
 
 			// Skips all drawing until the mesh display lists exist, while the clear above still
 			// runs.
-			if (Gl.glIsList(meshDisplayListsBase) != 0)
+			if (Gl.glIsList(meshDisplayListsBase) != Gl.GL_FALSE)
 			{
 				// ----- Add lights one at a time, though they all exist.
 				int i;
 				for (i = 0; i < scene.Lights.Count; i++)
 				{
 					int lightName = Gl.GL_LIGHT0 + i;
-					int lightParameter;
 
 					float[] lightPosGL = {scene.Lights[i].X, scene.Lights[i].Y, scene.Lights[i].Z, 1.0f};
 
-					lightParameter = Gl.GL_POSITION;
-					Gl.glLightfv(lightName, lightParameter, lightPosGL);
+					Gl.glLightfv(lightName, Gl.GL_POSITION, lightPosGL);
 
-					lightName = Gl.GL_LIGHT0 + i;
-					lightParameter = Gl.GL_DIFFUSE;
-					float[] lightColorGL = {(float)scene.Lights[i].Color.Red, (float)scene.Lights[i].Color.Green, (float)scene.Lights[i].Color.Blue, 1.0f};
-					Gl.glLightfv(lightName, lightParameter, lightColorGL);
+					float[] lightColorGL = {scene.Lights[i].Color.Red, scene.Lights[i].Color.Green, scene.Lights[i].Color.Blue, 1.0f};
+					Gl.glLightfv(lightName, Gl.GL_DIFFUSE, lightColorGL);
 
 					// Light parameters are set for every light, but all stay disabled so the first
 					// pass is lit by ambient only.
 					Gl.glDisable(Gl.GL_LIGHT0 + i);
 				}
 
-				int modelParameter;
-				modelParameter = Gl.GL_LIGHT_MODEL_AMBIENT;
-				float[] modelColorGL = {(float)scene.AmbientColor.Red, (float)scene.AmbientColor.Green, (float)scene.AmbientColor.Blue, 1.0f};
-				Gl.glLightModelfv(modelParameter, modelColorGL);
+				float[] modelColorGL = {scene.AmbientColor.Red, scene.AmbientColor.Green, scene.AmbientColor.Blue, 1.0f};
+				Gl.glLightModelfv(Gl.GL_LIGHT_MODEL_AMBIENT, modelColorGL);
 
 				// Draw non-shadowed scene.
 				RenderMeshes();
 
 				// Ambient is zeroed before the additive light passes so it is counted once, not
 				// once per light.
-				modelParameter = Gl.GL_LIGHT_MODEL_AMBIENT;
 				float[] modelColor0 = {0.0f, 0.0f, 0.0f, 1.0f};
-				Gl.glLightModelfv(modelParameter, modelColor0);
+				Gl.glLightModelfv(Gl.GL_LIGHT_MODEL_AMBIENT, modelColor0);
 
 				for (i = 0; i < scene.Lights.Count; i++)
 				{
@@ -322,9 +314,9 @@ namespace Fenlefen.Applications.Studio
 
 			// Set light position.
 			float[] lightPos = {
-				(float)scene.Lights[lightNum].Position.X,
-				(float)scene.Lights[lightNum].Position.Y,
-				(float)scene.Lights[lightNum].Position.Z,
+				scene.Lights[lightNum].Position.X,
+				scene.Lights[lightNum].Position.Y,
+				scene.Lights[lightNum].Position.Z,
 				1.0f};
 			CgGl.cgGLSetParameter4fv(lightPosCgName, lightPos);
 			// Two-sided stencil, masks and offset are pushed here and undone by the matching pop

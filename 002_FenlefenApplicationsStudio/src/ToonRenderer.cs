@@ -91,10 +91,10 @@ namespace Fenlefen.Applications.Studio
 			CgGl.cgGLSetOptimalOptions(fragmentProfile);
 
 			// ----- Load the shaders from resources.
-			Assembly asbly = Assembly.GetExecutingAssembly();
+			Assembly assembly = Assembly.GetExecutingAssembly();
 			string vertexShader;
 			// Both shaders come from embedded resources named by namespace and folder.
-			using (Stream cgStream = asbly.GetManifestResourceStream("Fenlefen.Applications.Studio.Shaders.ToonVp.cg"))
+			using (Stream cgStream = assembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Shaders.ToonVp.cg"))
 			{
 				using (StreamReader cgReader = new StreamReader(cgStream))
 				{
@@ -103,7 +103,7 @@ namespace Fenlefen.Applications.Studio
 			}
 
 			string fragmentShader;
-			using (Stream cgStream = asbly.GetManifestResourceStream("Fenlefen.Applications.Studio.Shaders.ToonFp.cg"))
+			using (Stream cgStream = assembly.GetManifestResourceStream("Fenlefen.Applications.Studio.Shaders.ToonFp.cg"))
 			{
 				using (StreamReader cgReader = new StreamReader(cgStream))
 				{
@@ -140,7 +140,7 @@ namespace Fenlefen.Applications.Studio
 		// ----- renderer methods
 		public override void RenderScene()
 		{
-			Gl.glClearColor((float)scene.BackgroundColor.Red, scene.BackgroundColor.Green, scene.BackgroundColor.Blue, 0x00);
+			Gl.glClearColor(scene.BackgroundColor.Red, scene.BackgroundColor.Green, scene.BackgroundColor.Blue, 0x00);
 			Gl.glClear(Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT);
 
 			// ----- Enable Cg profile.
@@ -156,7 +156,7 @@ namespace Fenlefen.Applications.Studio
 			if (scene.Lights.Count > 0)
 			{
 				// ----- Setup shader-specific state.
-				CgGl.cgGLSetParameter4f(lightPosCgName, (float)scene.Lights[0].Position.X, (float)scene.Lights[0].Position.Y, (float)scene.Lights[0].Position.Z, 0x01);
+				CgGl.cgGLSetParameter4f(lightPosCgName, scene.Lights[0].Position.X, scene.Lights[0].Position.Y, scene.Lights[0].Position.Z, 0x01);
 				CgGl.cgGLSetStateMatrixParameter(lightModelViewCgName, CgGl.CG_GL_MODELVIEW_MATRIX, CgGl.CG_GL_MATRIX_IDENTITY);
 			}
 

@@ -772,7 +772,7 @@ public partial class ViewerForm : Form
     //
     void openGLControl_KeyPress(object sender, KeyPressEventArgs e) {
         switch (e.KeyChar) {
-            case (char)27: // Escape key
+            case (char)Keys.Escape: // Escape key
                 if (sceneLoader != null && sceneLoader.IsAlive) {
                     sceneLoader.Abort();
                     toolStripProgressBar.Visible = false;

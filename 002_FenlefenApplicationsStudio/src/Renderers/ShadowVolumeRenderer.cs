@@ -260,7 +260,7 @@ namespace Fenlefen.Applications.Studio.Renderers
             Gl.glColor3f(1.0f, 1.0f, 1.0f);
 
             // Render meshes
-            if (Gl.glIsList(meshDisplayListsBase) != 0)
+            if (Gl.glIsList(meshDisplayListsBase) != Gl.GL_FALSE)
             {
                 // Disable all lights
                 for (int i = 0; i < scene.Lights.Count; i++)
