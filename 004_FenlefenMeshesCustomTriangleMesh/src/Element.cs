@@ -165,7 +165,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
             Matrix4F transformMatrix = transform.ToMatrix();
             Matrix3F rotationMatrix = transform.Rotation.ToMatrix();
             Matrix3F scaleMatrix = new Matrix3F(); // will only be used if the
-            // transform is scaled
+            // transform is rotated or scaled
             scaleMatrix.M11 = 1 / transform.ScaleX;
             scaleMatrix.M22 = 1 / transform.ScaleY;
             scaleMatrix.M33 = 1 / transform.ScaleZ;

@@ -11,7 +11,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes
     {
         #region Private fields
 
-        private EventHandler h = null;
+        private EventHandler meshLoaded = null;
         private string file = null;
         private TriMesh mesh = null;
         private Thread loaderThread = null;
@@ -27,9 +27,9 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes
         public event EventHandler MeshLoaded
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { h += value; }
+            add { meshLoaded += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { h -= value; }
+            remove { meshLoaded -= value; }
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes
                 mesh = m;
 
                 // Raise the event.
-                EventHandler handler = h;
+                EventHandler handler = meshLoaded;
                 if (handler != null)
                     handler(this, EventArgs.Empty);
             }

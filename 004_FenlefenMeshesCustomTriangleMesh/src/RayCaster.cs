@@ -55,7 +55,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             // radians. yBorderLength is the full image-plane height at the near distance. For
             // example, 90 degrees at near 1 gives tan(pi/4) * 2 = 2.
             this.yBorderLength = nearDistance * MathFunctions.Tan(fieldOfView *
-                    3.1415927f / 360) * 2;
+                    (float)Math.PI / 360) * 2;
             // The width keeps the pixel aspect ratio. For example, 640x480 with a y border of 2
             // gives an x border of about 2.667.
             this.xBorderLength = yBorderLength * width / height;
@@ -107,21 +107,21 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         }
 
         public Outcode ClipOutcode(Vector3F p) {
-            // Camera space looks down -Z, so visible points have negative Z and temp is negative.
+            // Camera space looks down -Z, so visible points have negative Z and depthScale is negative.
             // Each side test scales the near-plane border to the point's depth.
-            float temp = p.Z / Near;
-            Outcode outcode = 0;
+            float depthScale = p.Z / Near;
+            Outcode outcode = Outcode.Inside;
 
-            if (-p.Y - Top * temp < 0) {
+            if (-p.Y - Top * depthScale < 0) {
                 outcode |= Outcode.Top;
             }
-            if (p.Y + Bottom * temp < 0) {
+            if (p.Y + Bottom * depthScale < 0) {
                 outcode |= Outcode.Bottom;
             }
-            if (-p.X - Right * temp < 0) {
+            if (-p.X - Right * depthScale < 0) {
                 outcode |= Outcode.Right;
             }
-            if (p.X + Left * temp < 0) {
+            if (p.X + Left * depthScale < 0) {
                 outcode |= Outcode.Left;
             }
             // Near is set when the point lies closer than the near plane, that is when Z > -Near.
@@ -223,7 +223,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                 InitializeFaceGroups();
             }
             if (transformedMeshes == null) {
-                InitializeTranformedMeshes();
+                InitializeTransformedMeshes();
             }
             
             for (int i = 0; i < scene.Elements.Count; i++) {
@@ -254,7 +254,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                 InitializeFaceGroups();
             }
             if (transformedMeshes == null) {
-                InitializeTranformedMeshes();
+                InitializeTransformedMeshes();
             }
             
             for (int i = 0; i < transformedMeshes.Length; i++) {
@@ -288,7 +288,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             // The early exit covers two cases. If both outcodes are zero, both points are inside
             // and there is nothing to clip. If they share a bit, both points lie outside the same
             // plane and the segment is rejected.
-            if ((outcodeA | outcodeB) == 0 || ((outcodeA & outcodeB) != 0)) {
+            if ((outcodeA | outcodeB) == Outcode.Inside || ((outcodeA & outcodeB) != 0)) {
                 // No clipping necessary or line is entirely clipped
                 return new float[] { };
             }
@@ -370,7 +370,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             
             // When exactly one endpoint is inside, there is only one crossing. If a is outside, it
             // is the entering point t1. Otherwise it is the exit point t2.
-            if (outcodeA == 0 || outcodeB == 0) {
+            if (outcodeA == Outcode.Inside || outcodeB == Outcode.Inside) {
                 // One point is inside
                 if (t1 > 0) {
                     return new float[] { t1 };
@@ -464,14 +464,11 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                 
                 // Compute bounding spheres based on longest radius
                 foreach (FaceGroup fg in faceGroups[i]) {
-                    // The names min and max are swapped. min starts at -infinity and collects the
-                    // largest coordinate, and max collects the smallest. Their midpoint is still
-                    // the centre of the box.
-                    Vector3F min = new Vector3F(
+                    Vector3F max = new Vector3F(
                             float.NegativeInfinity,
                             float.NegativeInfinity,
                             float.NegativeInfinity),
-                    max = new Vector3F(
+                    min = new Vector3F(
                             float.PositiveInfinity,
                             float.PositiveInfinity,
                             float.PositiveInfinity);
@@ -479,11 +476,11 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                     foreach (TriMesh.Face f in fg.Faces) {
                         foreach (TriMesh.Vertex v in f.Vertices) {
                             for (int j = 0; j < 3; j++) {
-                                if (v.Traits.Position[j] > min[j]) {
-                                    min[j] = v.Traits.Position[j];
-                                }
-                                if (v.Traits.Position[j] < max[j]) {
+                                if (v.Traits.Position[j] > max[j]) {
                                     max[j] = v.Traits.Position[j];
+                                }
+                                if (v.Traits.Position[j] < min[j]) {
+                                    min[j] = v.Traits.Position[j];
                                 }
                             }
                         }
@@ -491,22 +488,22 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                     
                     Vector3F center = (min + max) * 0.5f;
                     fg.BoundingSphere.Center = center;
-                    float radius = 0;
+                    float radiusSquared = 0;
                     
                     foreach (TriMesh.Face f in fg.Faces) {
                         foreach (TriMesh.Vertex v in f.Vertices) {
-                            float temp = (v.Traits.Position - center).
+                            float distanceSquared = (v.Traits.Position - center).
                                     GetLengthSquared();
                             // The squared distances are compared and only the largest is
                             // square-rooted. The small padding absorbs rounding at the surface.
-                            if (temp > radius) {
-                                radius = temp;
+                            if (distanceSquared > radiusSquared) {
+                                radiusSquared = distanceSquared;
                             }
                         }
                     }
                     
                     fg.BoundingSphere.Radius =
-                            (float)Math.Sqrt(radius) + 1e-05f;
+                            (float)Math.Sqrt(radiusSquared) + 1e-05f;
                 }
             }
             
@@ -526,7 +523,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             }
         }
         
-        private void InitializeTranformedMeshes() {
+        private void InitializeTransformedMeshes() {
             transforms = new Transform[scene.Elements.Count];
             transformedMeshes = new TriMesh[scene.Elements.Count];
             for (int i = 0; i < scene.Elements.Count; i++) {
@@ -538,17 +535,17 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         
         private bool IntersectMesh(Ray ray, TriMesh mesh, out float distance) {
             distance = float.PositiveInfinity;
-            TriMesh.Face f2 = null;
+            TriMesh.Face hitFace = null;
             float d;
             
             foreach (TriMesh.Face f in mesh.Faces) {
                 if (IntersectTriangle(ray, f, distance, out d)) {
-                    f2 = f;
+                    hitFace = f;
                     distance = d;
                 }
             }
             
-            return f2 != null;
+            return hitFace != null;
         }
         
         private bool IntersectSphere(Ray ray, Sphere sphere, out float distance) {
@@ -589,7 +586,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         
         private bool IntersectTransformedMesh(Ray ray, int elementIndex, out float distance) {
             distance = float.PositiveInfinity;
-            TriMesh.Face f2 = null;
+            TriMesh.Face hitFace = null;
             float d;
 
             foreach (TransformedFaceGroup fg in
@@ -607,13 +604,13 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                             transformedMeshes[elementIndex].Faces[f],
                             distance, out d)) {
                         
-                        f2 = transformedMeshes[elementIndex].Faces[f];
+                        hitFace = transformedMeshes[elementIndex].Faces[f];
                         distance = d;
                     }
                 }
             }
             
-            return f2 != null;
+            return hitFace != null;
         }
         
         private bool IntersectTriangle(Ray ray, TriMesh.Face face,
@@ -651,14 +648,14 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
 
             // This is Cramer's rule for a + beta*(b - a) + gamma*(c - a) = o + t*d. A ray parallel
             // to the triangle gives a zero determinant and produces NaN or infinity here.
-            float determinent = v1x * (v2y * dz - dy * v2z) +
+            float determinant = v1x * (v2y * dz - dy * v2z) +
                     v1y * (dx * v2z - v2x * dz) +
                     v1z * (v2x * dy - v2y * dx);
             float gamma =
                     (dz * (v1x * oay - oax * v1y) +
                     dy * (oax * v1z - v1x * oaz) +
                     dx * (v1y * oaz - oay * v1z))
-                    / determinent;
+                    / determinant;
             if (gamma < 0 || gamma > 1) {
                 return false;
             }
@@ -667,7 +664,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                     (oax * (v2y * dz - dy * v2z) +
                     oay * (dx * v2z - v2x * dz) +
                     oaz * (v2x * dy - v2y * dx))
-                    / determinent;
+                    / determinant;
             // beta and gamma must satisfy beta >= 0, gamma >= 0 and beta + gamma <= 1 for the hit
             // to lie inside the triangle.
             if (beta < 0 || beta > 1 - gamma) {
@@ -678,7 +675,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                     -(v2z * (v1x * oay - oax * v1y) +
                     v2y * (oax * v1z - v1x * oaz) +
                     v2x * (v1y * oaz - oay * v1z))
-                    / determinent;
+                    / determinant;
             // Only hits strictly in front of the origin, and no farther than the current best, are
             // accepted.
             if (distance > maxDistance || distance <= 0) {

@@ -13,7 +13,7 @@ using Sharp3D.Math.Core;
 namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
     [Serializable]
     public class Scene {
-        #region Private memebers
+        #region Private members
         private string fileName;
         private ColorRgb backgroundColor = new ColorRgb();
         private ColorRgb ambientColor    = new ColorRgb();
@@ -309,20 +309,20 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             // Returns the largest last-key time over all splines. This treats each spline's last
             // key as its latest one. Returns 0 when nothing is animated.
             get {
-                float c = 0f;
-                if (ambientColorSpline.Count > 0 &&    ambientColorSpline.GetTime(ambientColorSpline.Count - 1) > c)
-                    c = ambientColorSpline.GetTime(ambientColorSpline.Count - 1);
-                if (backgroundColorSpline.Count > 0 && backgroundColorSpline.GetTime(backgroundColorSpline.Count - 1) > c)
-                    c = backgroundColorSpline.GetTime(backgroundColorSpline.Count - 1);
-                if (cameraSpline.Count > 0 && cameraSpline.GetTime(cameraSpline.Count - 1) > c)
-                    c = cameraSpline.GetTime(cameraSpline.Count - 1);
+                float maxTime = 0f;
+                if (ambientColorSpline.Count > 0 &&    ambientColorSpline.GetTime(ambientColorSpline.Count - 1) > maxTime)
+                    maxTime = ambientColorSpline.GetTime(ambientColorSpline.Count - 1);
+                if (backgroundColorSpline.Count > 0 && backgroundColorSpline.GetTime(backgroundColorSpline.Count - 1) > maxTime)
+                    maxTime = backgroundColorSpline.GetTime(backgroundColorSpline.Count - 1);
+                if (cameraSpline.Count > 0 && cameraSpline.GetTime(cameraSpline.Count - 1) > maxTime)
+                    maxTime = cameraSpline.GetTime(cameraSpline.Count - 1);
                 foreach (Interpolator<Fenlefen.Utilities.Light> l in lightSplines)
-                    if (l.Count > 0 && l.GetTime(l.Count - 1) > c)
-                        c = l.GetTime(l.Count - 1);
+                    if (l.Count > 0 && l.GetTime(l.Count - 1) > maxTime)
+                        maxTime = l.GetTime(l.Count - 1);
                 foreach (Interpolator<Transform> t in elementTransformSplines)
-                    if (t.Count > 0 && t.GetTime(t.Count - 1) > c)
-                        c = t.GetTime(t.Count - 1);
-                return c;
+                    if (t.Count > 0 && t.GetTime(t.Count - 1) > maxTime)
+                        maxTime = t.GetTime(t.Count - 1);
+                return maxTime;
             }
         }
 
@@ -363,12 +363,12 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             camera = new Camera(xform.Translation, xform.Rotation);
 
             // get lights
-            XPathNodeIterator lightIter = (XPathNodeIterator)nav.Evaluate("/Scene/Light");
-            while (lightIter.MoveNext()) {
+            XPathNodeIterator nodeIter = (XPathNodeIterator)nav.Evaluate("/Scene/Light");
+            while (nodeIter.MoveNext()) {
                 Fenlefen.Utilities.Light light = new Fenlefen.Utilities.Light();
-                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Color"), lightIter);
+                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Color"), nodeIter);
                 light.Color = ParseXmlColor(nav, iter);
-                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), lightIter);
+                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), nodeIter);
                 xform = ParseXmlTransform(nav, iter);
                 // Only the translation of a light's Transform is kept.
                 light.Position = xform.Translation;
@@ -395,16 +395,16 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             }
 
             // get elements
-            lightIter = (XPathNodeIterator)nav.Evaluate("/Scene/Element");
-            while (lightIter.MoveNext()) {
+            nodeIter = (XPathNodeIterator)nav.Evaluate("/Scene/Element");
+            while (nodeIter.MoveNext()) {
                 Element el = new Element();
-                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("MeshIndex"), lightIter);
+                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("MeshIndex"), nodeIter);
                 // A missing MeshIndex or TextureIndex leaves the default set by the Element
                 // constructor.
                 if (iter.MoveNext()) el.MeshIndex = iter.Current.ValueAsInt;
-                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("TextureIndex"), lightIter);
+                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("TextureIndex"), nodeIter);
                 if (iter.MoveNext()) el.TextureIndex = iter.Current.ValueAsInt;
-                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), lightIter);
+                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), nodeIter);
                 el.Transform = ParseXmlTransform(nav, iter);
                 Elements.Add(el);
                 // One spline is added per element, so elementTransformSplines[i] stays aligned
@@ -431,7 +431,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         /// untouched, so each spline holds only its own keys.
         /// </summary>
         private void ReadXmlKeyframe(XPathNavigator nav, XPathNodeIterator keyFrameIter) {
-            XPathNodeIterator iter, lightIter;
+            XPathNodeIterator iter, nodeIter;
             float time = 0f;
             int i;
             ColorRgb color;
@@ -446,27 +446,27 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
             iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Background/Color"), keyFrameIter);
             if (iter.Count>0) backgroundColorSpline.AddPoint(ParseXmlColor(nav, iter), time);
 
-            lightIter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Camera"), keyFrameIter);
-            if (lightIter.MoveNext()) {
-                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), lightIter);
+            nodeIter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Camera"), keyFrameIter);
+            if (nodeIter.MoveNext()) {
+                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), nodeIter);
                 if (iter.Count>0) {
                     xform = ParseXmlTransform(nav, iter);
                     cameraSpline.AddPoint( new Camera(xform.Translation, xform.Rotation), time);
                 }
             }
 
-            lightIter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Light"), keyFrameIter);
-            while (lightIter.MoveNext()) {
-                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Index"), lightIter);
+            nodeIter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Light"), keyFrameIter);
+            while (nodeIter.MoveNext()) {
+                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Index"), nodeIter);
                 if (iter.MoveNext()) {
                     i = iter.Current.ValueAsInt;
                     color = new ColorRgb();
                     xform = new Transform();
-                    iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Color"), lightIter);
+                    iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Color"), nodeIter);
                     if (iter.Count>0) {
                         color = ParseXmlColor(nav, iter);
                     }
-                    iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), lightIter);
+                    iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), nodeIter);
                     if (iter.Count>0) {
                         xform = ParseXmlTransform(nav, iter);
                     }
@@ -478,12 +478,12 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
                 }
             }
 
-            lightIter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Element"), keyFrameIter);
-            while (lightIter.MoveNext()) {
-                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Index"), lightIter);
+            nodeIter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Element"), keyFrameIter);
+            while (nodeIter.MoveNext()) {
+                iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Index"), nodeIter);
                 if (iter.MoveNext()) {
                     i = iter.Current.ValueAsInt;
-                    iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), lightIter);
+                    iter = (XPathNodeIterator)nav.Evaluate(nav.Compile("Transform"), nodeIter);
                     if (iter.Count>0) {
                         // Index i must be below the number of Element entries read before the
                         // animation. elementTransformSplines has exactly one entry per element, in
@@ -499,7 +499,6 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
         /// </summary>
         public void Save(Stream stream) {
             int i = 0;
-            XmlDocument doc = new XmlDocument();
             XmlTextWriter xmlWriter = new XmlTextWriter(stream,Encoding.UTF8);
             xmlWriter.Formatting  = Formatting.Indented;
             xmlWriter.Indentation = 1;
@@ -565,9 +564,8 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
 
             // animation
             xmlWriter.WriteStartElement("Animation");
-            // Numbers are written with the current culture's ToString, and ParseXmlColor and
-            // ParseXmlTransform read them back with ValueAsDouble, which expects XML number
-            // format. A culture that uses a comma as the decimal separator would not round-trip.
+            // Numbers are written in the invariant culture, the XML number format that ParseXmlColor
+            // and ParseXmlTransform read back with ValueAsDouble.
             xmlWriter.WriteElementString("FrameRate", frameRate.ToString(CultureInfo.InvariantCulture));
             WriteKeyFrames(xmlWriter);
             xmlWriter.WriteEndElement(); // animation
@@ -681,7 +679,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes {
 
                     if (bi<backgroundColorSpline.Count && backgroundColorSpline.GetTime(bi)==time) {
                         xmlWriter.WriteStartElement("Background");
-                        WriteXmlColor(xmlWriter, (ColorRgb)backgroundColorSpline.GetPoint(bi));
+                        WriteXmlColor(xmlWriter, backgroundColorSpline.GetPoint(bi));
                         xmlWriter.WriteEndElement();
                         bi++;
                     }

@@ -11,7 +11,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
     {
         #region Private fields
 
-        private EventHandler h = null;
+        private EventHandler sceneLoaded = null;
         private string file = null;
         private Scene scene = null;
         private Thread loaderThread = null;
@@ -31,9 +31,9 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
             // Synchronized locks on this instance, so concurrent adds and removes do not lose
             // handlers from the combined delegate.
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { h += value; }
+            add { sceneLoaded += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { h -= value; }
+            remove { sceneLoaded -= value; }
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace Fenlefen.Meshes.Custom.TriangleMeshes.Scenes
             }
 
             // Raise the event.
-            EventHandler handler = h;
+            EventHandler handler = sceneLoaded;
             if (handler != null)
                 handler(this, EventArgs.Empty);
         }
