@@ -194,9 +194,9 @@ namespace Fenlefen.OpenGL
         public static void LoadTexture(String fileName)
         {
             // OpenGL copies the pixels during the upload, so the bitmap is not needed afterwards.
-            using (Bitmap bitVersion = new Bitmap(fileName))
+            using (Bitmap bitmap = new Bitmap(fileName))
             {
-                LoadTexture(bitVersion);
+                LoadTexture(bitmap);
             }
         }
 
@@ -226,9 +226,9 @@ namespace Fenlefen.OpenGL
         /// <param name="wrapRepeat">Should wrap mode be repeat (true) or clamp (false)?</param>
         public static void LoadTexture(String fileName, bool hasAlpha, bool generateMipmaps, bool wrapRepeat)
         {
-            using (Bitmap bitVersion = new Bitmap(fileName))
+            using (Bitmap bitmap = new Bitmap(fileName))
             {
-                LoadTexture(bitVersion, hasAlpha, generateMipmaps, wrapRepeat);
+                LoadTexture(bitmap, hasAlpha, generateMipmaps, wrapRepeat);
             }
         }
 
@@ -270,7 +270,7 @@ namespace Fenlefen.OpenGL
                 // minification filter set below has all the levels it needs.
                 Glu.gluBuild2DMipmaps(
                     Gl.GL_TEXTURE_2D,
-                    (int) (hasAlpha ? Gl.GL_RGBA8 : Gl.GL_RGB8),
+                    hasAlpha ? Gl.GL_RGBA8 : Gl.GL_RGB8,
                     textureData.Width,
                     textureData.Height,
                     hasAlpha ? Gl.GL_BGRA : Gl.GL_BGR,
@@ -284,7 +284,7 @@ namespace Fenlefen.OpenGL
                 Gl.glTexImage2D(
                     Gl.GL_TEXTURE_2D,
                     0, // Level of detail
-                    hasAlpha ? (int) Gl.GL_RGBA8 : (int) Gl.GL_RGB8,
+                    hasAlpha ? Gl.GL_RGBA8 : Gl.GL_RGB8,
                     textureData.Width,
                     textureData.Height,
                     0, // Border width

@@ -145,7 +145,7 @@ namespace Fenlefen.OpenGLControls
 				Gl.glMatrixMode(Gl.GL_PROJECTION);
 				Gl.glLoadIdentity();
 				// Aspect is width over height; for example, 800x600 gives 1.333.
-				Glu.gluPerspective(fieldOfView, ((double)Width) / ((double)Height), nearDistance, farDistance);
+				Glu.gluPerspective(fieldOfView, (double)Width / Height, nearDistance, farDistance);
 				Gl.glMatrixMode(Gl.GL_MODELVIEW);
 				SetToCameraView();
 			}

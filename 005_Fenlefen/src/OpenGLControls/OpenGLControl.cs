@@ -107,7 +107,7 @@ namespace Fenlefen.OpenGLControls
 				pixelFormatDescriptor.dwFlags = Gdi.PFD_DRAW_TO_WINDOW | Gdi.PFD_SUPPORT_OPENGL;
 			else
 				pixelFormatDescriptor.dwFlags = Gdi.PFD_DRAW_TO_WINDOW | Gdi.PFD_SUPPORT_OPENGL | Gdi.PFD_DOUBLEBUFFER;
-			pixelFormatDescriptor.iPixelType = (byte)Gdi.PFD_TYPE_RGBA;
+			pixelFormatDescriptor.iPixelType = Gdi.PFD_TYPE_RGBA;
 			pixelFormatDescriptor.cColorBits = colorBits;
 			// Zero channel sizes and shifts leave the layout to ChoosePixelFormat, which returns
 			// the closest match rather than exactly the requested bits.
@@ -127,7 +127,7 @@ namespace Fenlefen.OpenGLControls
 			pixelFormatDescriptor.cDepthBits = depthBits;
 			pixelFormatDescriptor.cStencilBits = stencilBits;
 			pixelFormatDescriptor.cAuxBuffers = 0;
-			pixelFormatDescriptor.iLayerType = (byte)Gdi.PFD_MAIN_PLANE;
+			pixelFormatDescriptor.iLayerType = Gdi.PFD_MAIN_PLANE;
 			pixelFormatDescriptor.bReserved = 0;
 			pixelFormatDescriptor.dwLayerMask = 0;
 			pixelFormatDescriptor.dwVisibleMask = 0;
