@@ -81,8 +81,6 @@ namespace Fenlefen.Utilities {
 			Vector3F translation = CatmullRom(start.Translation, end.Translation,
 				previous.Translation, next.Translation, t);
 
-			translation = CatmullRom(start.Translation, end.Translation, previous.Translation, next.Translation, t);
-
 			Vector3F scale = CatmullRom(start.Scaling, end.Scaling, previous.Scaling, next.Scaling, t);
 
 			Rotation rotation = CatmullRom(start.Rotation, end.Rotation,
@@ -176,20 +174,20 @@ namespace Fenlefen.Utilities {
 			// that range and give NaN.
 			float omega = (float) Math.Acos(Math.Abs(cosOmega));
 			float sinOmega = MathFunctions.Sin(omega);
-			float invSinOmega = MathFunctions.Sin((1.0F - t) * omega) / sinOmega;
-			float sinOmegaT = MathFunctions.Sin(t * omega) / sinOmega;
+			float startWeight = MathFunctions.Sin((1.0F - t) * omega) / sinOmega;
+			float endWeight = MathFunctions.Sin(t * omega) / sinOmega;
 
 			// A negative dot product means the quaternions lie in opposite hemispheres, so the angle
 			// is taken from its absolute value and the start weight's sign is flipped to follow the
 			// shortest arc.
 			if (cosOmega < 0.0F) {
-				invSinOmega = -invSinOmega;
+				startWeight = -startWeight;
 			}
 
-			q.W = invSinOmega * start.W + sinOmegaT * end.W;
-			q.X = invSinOmega * start.X + sinOmegaT * end.X;
-			q.Y = invSinOmega * start.Y + sinOmegaT * end.Y;
-			q.Z = invSinOmega * start.Z + sinOmegaT * end.Z;
+			q.W = startWeight * start.W + endWeight * end.W;
+			q.X = startWeight * start.X + endWeight * end.X;
+			q.Y = startWeight * start.Y + endWeight * end.Y;
+			q.Z = startWeight * start.Z + endWeight * end.Z;
 
 			q.Normalize();
 			return q;

@@ -277,19 +277,19 @@ namespace Fenlefen.Utilities
                 float lastArclength = 0.0f;
                 float currentArclength = (points[1] - points[0]).GetLength();
 
-                int quads = 0;
+                int samplesAdded = 0;
                 int current = 0;
 
-                while (quads < n)
+                while (samplesAdded < n)
                 {
                     if (currentArclength > offset)
                     {
                         float s = (offset - lastArclength)/(currentArclength - lastArclength);
                         list.Add(points[current + 1]*s + points[current]*(1.0f - s));
 
-                        quads++;
+                        samplesAdded++;
 
-                        offset = startOffset + quads*sampleLength;
+                        offset = startOffset + samplesAdded*sampleLength;
                     }
                     else
                     {

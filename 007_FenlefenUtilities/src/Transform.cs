@@ -250,8 +250,7 @@ namespace Fenlefen.Utilities
 		/// <returns>Whether the object are equal.</returns>
 		public bool Equals(Transform t)
 		{
-			// Rotation is compared with ==, which means reference equality unless Rotation
-			// overloads it.
+			// Rotation's == compares values through Equals.
 			if (t != null)
 				return translation == t.translation && rotation == t.rotation && scaling == t.scaling;
 			else

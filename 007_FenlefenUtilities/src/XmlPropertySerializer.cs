@@ -79,7 +79,6 @@ namespace Fenlefen.Utilities
         /// </summary>
         public void Serialize(Stream stream, object o)
         {
-            XmlDocument xmlDocument = new XmlDocument();
             XmlTextWriter writer = new XmlTextWriter(stream, Encoding.UTF8);
             writer.Formatting = Formatting.Indented;
             writer.Indentation = 1;

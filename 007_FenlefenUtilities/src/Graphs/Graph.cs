@@ -81,24 +81,24 @@ namespace Fenlefen.Utilities.Graphs
             }
 
             Node N0, N1;
-            Edge Edge;
+            Edge condensedEdge;
             foreach (Edge edge in this.edges)
             {
                 N0 = condensedNodes[edge.Node0.Index];
                 N1 = condensedNodes[edge.Node1.Index];
                 // Edges are summed by group pair, so two original edges between the same groups
                 // become one edge; Link would throw on a second edge.
-                Edge = FindEdge(N0, N1);
-                if (Edge == null)
+                condensedEdge = FindEdge(N0, N1);
+                if (condensedEdge == null)
                 {
-                    Edge = graph.Link(N0, N1, 0);
+                    condensedEdge = graph.Link(N0, N1, 0);
                 }
-                Edge.Weight += edge.Weight;
+                condensedEdge.Weight += edge.Weight;
 
                 // If the links were a loop and the nodes weren't, increase weight again.
                 if (N0 == N1 && edge.Node0 != edge.Node1)
                 {
-                    Edge.Weight += edge.Weight;
+                    condensedEdge.Weight += edge.Weight;
                 }
             }
             return graph;
