@@ -20,13 +20,13 @@ namespace Fenlefen.Matlab.Tests
 			
 			// A leftover file from an earlier failed run is removed first, so the listing below
 			// sees only the variables written here.
-			string ffn = "temp.mat";
-			if (File.Exists(ffn))
-				File.Delete(ffn);
+			string fileName = "temp.mat";
+			if (File.Exists(fileName))
+				File.Delete(fileName);
 			
 			// Create a file and add a matrix.
-			mf = new MatFile(ffn, MatFile.OpenMode.Write);
-			Assert.IsTrue(File.Exists(ffn), "Could not make MAT file.");
+			mf = new MatFile(fileName, MatFile.OpenMode.Write);
+			Assert.IsTrue(File.Exists(fileName), "Could not make MAT file.");
 			mf.PutVariable("m", m);
 			mf.PutVariable("n", Matrix.FromScalar(1));
 			mf.PutVariable("o", Matrix.FromScalar(2));
@@ -38,7 +38,7 @@ namespace Fenlefen.Matlab.Tests
 			
 			// Reopening with the default mode reads back what Close flushed, so the check covers
 			// the file on disk and not cached state.
-			mf = new MatFile(ffn);
+			mf = new MatFile(fileName);
 			
 			// Make sure the matrix is there.
 			string[] list = mf.VariableList();
@@ -57,7 +57,7 @@ namespace Fenlefen.Matlab.Tests
 			
 			mf.Close();
 			m.Dispose();
-			File.Delete(ffn);
+			File.Delete(fileName);
 		}
 	}
 }

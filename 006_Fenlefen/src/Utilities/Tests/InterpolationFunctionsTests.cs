@@ -5,7 +5,7 @@ using Sharp3D.Math.Core;
 namespace Fenlefen.Utilities.Tests
 {
 	[TestFixture]
-	public class InterpolatonFunctionsTests
+	public class InterpolationFunctionsTests
 	{
 		/// <summary>
 		/// Test performing normalized linear interpolation quaternions.

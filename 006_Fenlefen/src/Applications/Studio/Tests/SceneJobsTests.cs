@@ -68,7 +68,7 @@ namespace Fenlefen.Applications.Studio.Tests
 			File.WriteAllText(many, "<Scene>" + string.Concat(Enumerable.Repeat(
 				"<Mesh>" + Path.GetFullPath("Box.obj") + "</Mesh>", 300)) + "</Scene>");
 			Open(many, false);
-			Key((char)27);
+			Key((char)Keys.Escape);
 			Assert.AreEqual("Scene loading canceled", Status);
 			Pump(() => false, 1);
 			Assert.AreEqual("Scene loading canceled", Status);

@@ -18,7 +18,7 @@ namespace Fenlefen.Utilities.Colors.Tests
 				for (int y = 0; y < 9; y++)
 					for (int z = 0; z < 9; z++)
 					{
-						ColorCieXyz a = new ColorCieXyz((float)x / 8.0f, (float)y / 8.0f, (float)z / 8.0f);
+						ColorCieXyz a = new ColorCieXyz(x / 8.0f, y / 8.0f, z / 8.0f);
 						ColorCieLab b = a.ToColorCieLab();
 						ColorCieXyz c = b.ToColorCieXyz();
 						
@@ -40,7 +40,7 @@ namespace Fenlefen.Utilities.Colors.Tests
 				for (int y = 0; y < 9; y++)
 					for (int z = 0; z < 9; z++)
 					{
-						ColorRgb a = new ColorRgb((float)x / 8.0f, (float)y / 8.0f, (float)z / 8.0f);
+						ColorRgb a = new ColorRgb(x / 8.0f, y / 8.0f, z / 8.0f);
 						ColorCieLab b = a.ToColorCieLab();
 						ColorRgb c = b.ToColorRgb();
 						
@@ -67,7 +67,7 @@ namespace Fenlefen.Utilities.Colors.Tests
 				for (int y = 0; y < 9; y++)
 					for (int z = 0; z < 9; z++)
 					{
-						ColorRgb a = new ColorRgb((float)x / 8.0f, (float)y / 8.0f, (float)z / 8.0f);
+						ColorRgb a = new ColorRgb(x / 8.0f, y / 8.0f, z / 8.0f);
 						ColorCieXyz b = a.ToColorCieXyz();
 						ColorRgb c = b.ToColorRgb();
 						
@@ -89,7 +89,7 @@ namespace Fenlefen.Utilities.Colors.Tests
 				for (int y = 0; y < 9; y++)
 					for (int z = 0; z < 9; z++)
 					{
-						ColorRgb a = new ColorRgb((float)x / 8.0f, (float)y / 8.0f, (float)z / 8.0f);
+						ColorRgb a = new ColorRgb(x / 8.0f, y / 8.0f, z / 8.0f);
 						ColorHsb b = a.ToColorHsb();
 						ColorRgb c = b.ToColorRgb();
 						

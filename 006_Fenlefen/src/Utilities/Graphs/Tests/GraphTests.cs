@@ -41,7 +41,7 @@ namespace Fenlefen.Utilities.Graphs.Tests
             Assert.AreEqual(2.0f, e02.Weight);
             // Linking a second pair must create a new edge, not reuse the one between nodes 0 and
             // 1.
-            Assert.IsTrue((object)e02 != (object)Graph.FindEdge(nodes[0], nodes[1]));
+            Assert.IsTrue(e02 != Graph.FindEdge(nodes[0], nodes[1]));
             Assert.AreEqual(2, nodes[0].NeighborCount);
             Assert.AreEqual(1, nodes[2].NeighborCount);
 
