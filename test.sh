@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
-# Builds everything and runs all tests under Xvfb; the NUnit result is 006_Fenlefen/bin/Debug/TestResult.xml.
+# Builds everything and runs all tests under Xvfb; the NUnit result is Fenlefen.Tests/bin/Debug/TestResult.xml.
 set -eo pipefail
 cd "$(dirname "$0")"
 dotnet build Fenlefen.sln
-cd 006_Fenlefen/bin/Debug
+cd Fenlefen.Tests/bin/Debug
 xvfb-run -a -s "-screen 0 1280x1024x24" nunit-console Fenlefen.Tests.dll -nologo -xml=TestResult.xml
